@@ -1,0 +1,17 @@
+using UnityEngine;
+using UnityEngine.UI;
+
+/// <summary>
+/// Holds the labels and images for one row of a standings table.
+/// </summary>
+public class PanelRoundTableEntry : MonoBehaviour {
+    public Image imageLogo;
+    public Text labelTeam;
+    public Text labelGames;
+    public Text labelPoints;
+    public Text labelWin;
+    public Text labelLoss;
+    public Text labelWinPercent;
+    public Image panelHighlight;
+    public Image imageRank;
+}

@@ -1,0 +1,9 @@
+using UnityEngine;
+
+/// <summary>
+/// Has no members, so attaching it does nothing.
+/// </summary>
+public class ReloadLevel : MonoBehaviour
+{
+
+}
