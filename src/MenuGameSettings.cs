@@ -378,7 +378,7 @@ public class MenuGameSettings : Menu
 
 						// Side selection appears only for Friendly matches with at least two
 						// connected controllers.
-						if (GameEngineSingleton<PlayerProfile>.Instance.selectedGameModeDefinition.gameMode == GameModeDefinition.GameMode.Friendly && GameEngineSingleton<GameEngineInput>.Instance.ConnectedControllersCount() >= 2) {
+						if (GameEngineSingleton<PlayerProfile>.Instance.selectedGameModeDefinition.gameMode == GameMode.Friendly && GameEngineSingleton<GameEngineInput>.Instance.ConnectedControllersCount() >= 2) {
 
 								menuManager.ShowMenu(this.menuSelectSide, true, -1f);
 

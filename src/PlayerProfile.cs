@@ -1,7 +1,6 @@
 using UnityEngine;
 using System.Collections.Generic;
 
-using com.lorlaria.basketballstars;
 
 [Prefab("PlayerProfile")]
 public class PlayerProfile : GameEngineSingleton<PlayerProfile> {

@@ -12,6 +12,8 @@ public class RecordObject
 		SavePhysics = 4,
 		RecordEnabled = 8,
 		RecordSpriteRendererActive = 16,
+		RecordActive = 32,
+		RecordScale = 64,
 
 		/// <summary>
 		/// Position and rotation together (1 | 2).
@@ -39,6 +41,11 @@ public class RecordObject
 	
 	// recorded object is active
 	public bool active;
+	// recorded active state in each frame (RecordActive)
+	public bool[] activeInFrame;
+	// recorded local scale in each frame (RecordScale) and the saved initial scale
+	public Vector3[] scale;
+	public Vector3 savedScale;
 	
 	// sprite renderer whose enabled state we record
 	public SpriteRenderer spriteRenderer;
@@ -126,6 +133,12 @@ public class Recorder : MonoBehaviour
 				recordObject.spriteRendererActive = new bool[Defs.recordFrames];
 			}
 		}
+		if((recordFlags & RecordObject.RecordFlags.RecordActive) != 0) {
+			recordObject.activeInFrame = new bool[Defs.recordFrames];
+		}
+		if((recordFlags & RecordObject.RecordFlags.RecordScale) != 0) {
+			recordObject.scale = new Vector3[Defs.recordFrames];
+		}
 		
 		objects.Add(recordObject);
 	}
@@ -150,6 +163,12 @@ public class Recorder : MonoBehaviour
 			recordObject.rotation[writePos] = recordObject.transform.rotation;
 			if(recordObject.spriteRenderer != null) {
 				recordObject.spriteRendererActive[writePos] = recordObject.spriteRenderer.enabled;
+			}
+			if(recordObject.activeInFrame != null) {
+				recordObject.activeInFrame[writePos] = recordObject.transform.gameObject.activeSelf;
+			}
+			if(recordObject.scale != null) {
+				recordObject.scale[writePos] = recordObject.transform.localScale;
 			}
 		}
 		
@@ -186,6 +205,12 @@ public class Recorder : MonoBehaviour
 			recordObject.transform.rotation = recordObject.rotation[readPos];
 			if(recordObject.spriteRenderer != null) {
 				recordObject.spriteRenderer.enabled = recordObject.spriteRendererActive[readPos];
+			}
+			if(recordObject.activeInFrame != null) {
+				recordObject.transform.gameObject.SetActive(recordObject.activeInFrame[readPos]);
+			}
+			if(recordObject.scale != null) {
+				recordObject.transform.localScale = recordObject.scale[readPos];
 			}
 		}
 	}
@@ -225,6 +250,8 @@ public class Recorder : MonoBehaviour
 			if(recordObject.spriteRenderer != null) {
 				recordObject.spriteRendererActive = newSpriteRendererActive;
 			}
+			recordObject.activeInFrame = Rotated(recordObject.activeInFrame, startPos);
+			recordObject.scale = Rotated(recordObject.scale, startPos);
 		}
 
 		AudioSource[] newAudio = new AudioSource[Defs.recordFrames];
@@ -247,6 +274,19 @@ public class Recorder : MonoBehaviour
 
 		// Marks the last index as the end of playback, matching the wrapped end checks.
 		writePos = size - 1;
+	}
+	
+	// the ring buffer array rotated so that startPos becomes index 0 (null stays null)
+	T[] Rotated<T>(T[] values, int startPos)
+	{
+		if(values == null) {
+			return null;
+		}
+		T[] rotated = new T[values.Length];
+		for(int i = 0; i < size; i++) {
+			rotated[i] = values[(startPos + i) % size];
+		}
+		return rotated;
 	}
 	
 	// goto previous recording position
@@ -404,6 +444,8 @@ public class Recorder : MonoBehaviour
 		foreach(RecordObject recordObject in objects) {
 			recordObject.savedPosition = recordObject.transform.position;
 			recordObject.savedRotation = recordObject.transform.rotation;
+			recordObject.active = recordObject.transform.gameObject.activeSelf;
+			recordObject.savedScale = recordObject.transform.localScale;
 			if((recordObject.recordFlags & RecordObject.RecordFlags.SavePhysics) != 0 && recordObject.transform.GetComponent<Rigidbody>()) {
 				recordObject.savedPhysicsAngularVelocity = recordObject.transform.GetComponent<Rigidbody>().angularVelocity;
 				recordObject.savedPhysicsVelocity = recordObject.transform.GetComponent<Rigidbody>().velocity;
@@ -417,6 +459,12 @@ public class Recorder : MonoBehaviour
 		foreach(RecordObject recordObject in objects) {
 			recordObject.transform.position = recordObject.savedPosition;
 			recordObject.transform.rotation = recordObject.savedRotation;
+			if(recordObject.activeInFrame != null) {
+				recordObject.transform.gameObject.SetActive(recordObject.active);
+			}
+			if(recordObject.scale != null) {
+				recordObject.transform.localScale = recordObject.savedScale;
+			}
 			if((recordObject.recordFlags & RecordObject.RecordFlags.SavePhysics) != 0 && recordObject.transform.GetComponent<Rigidbody>()) {
 				recordObject.transform.GetComponent<Rigidbody>().angularVelocity = recordObject.savedPhysicsAngularVelocity;
 				recordObject.transform.GetComponent<Rigidbody>().velocity = recordObject.savedPhysicsVelocity;

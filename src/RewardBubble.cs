@@ -1,4 +1,3 @@
-using com.lorlaria.basketballstars;
 using UnityEngine;
 using UnityEngine.UI;
 

@@ -284,7 +284,7 @@ public class Stick : MonoBehaviour {
 
 		var colorizer = animatedCharacter.GetComponent<GameEngineAnimatedCharacterMeshUVColorizer>();
 
-		if (team != Game.Team.NONE && colorizer != null)
+		if (team != Game.Team.NotSet && colorizer != null)
 		{
 			var colorIndex = 0;
 
@@ -352,7 +352,7 @@ public class Stick : MonoBehaviour {
 
 		var ht = game.hasBallTeam;
 
-		if (ht == Game.Team.NONE)
+		if (ht == Game.Team.NotSet)
 		{
 			return false;
 		}
