@@ -60,6 +60,7 @@ public class MenuReward : Menu {
 
         // Create node items for each reward
         List<RewardItem> rewardItems = GameEngineSingleton<RewardManager>.Instance.rewardItems;
+        rewardItems.Sort(SortRewardItems);
         // Only the first node's buttons become the initial controller selectables. With no reward
         // items, initialSelectables keeps its previous value.
         bool first = true;

@@ -11,12 +11,16 @@ public class RecorderTests
 		return new GameObject("Recorder").AddComponent<Recorder>();
 	}
 
-	static void RecordFrame(Recorder recorder, Transform t, float x, bool active, float scale)
+	static void Set(Transform t, float x, bool active, float scale)
 	{
 		t.position = new Vector3(x, 0, 0);
 		t.rotation = Quaternion.Euler(0, x, 0);
 		t.gameObject.SetActive(active);
 		t.localScale = Vector3.one * scale;
+	}
+
+	static void RecordFrame(Recorder recorder, float x)
+	{
 		recorder.Record(x, 1 / 60f);
 		recorder.RecordNextFrame();
 	}
@@ -30,8 +34,9 @@ public class RecorderTests
 		recorder.AddObject(flagged, Flags.RecordPosition | Flags.RecordRotation | Flags.RecordActive | Flags.RecordScale);
 		recorder.AddObject(plain, Flags.RecordDefaults);
 		for (int i = 0; i < 3; i++) {
-			RecordFrame(recorder, flagged, i, i != 1, i + 1);
-			RecordFrame(recorder, plain, i, true, 1);
+			Set(flagged, i, i != 1, i + 1);
+			Set(plain, i, true, 1);
+			RecordFrame(recorder, i);
 		}
 		recorder.SaveObjects();
 		plain.gameObject.SetActive(false);
@@ -63,7 +68,8 @@ public class RecorderTests
 		recorder.AddObject(ball, Flags.RecordPosition | Flags.RecordActive | Flags.RecordScale);
 		int frames = Defs.recordFrames + 5;
 		for (int i = 0; i < frames; i++) {
-			RecordFrame(recorder, ball, i, i % 2 == 0, i);
+			Set(ball, i, i % 2 == 0, i);
+			RecordFrame(recorder, i);
 		}
 		recorder.PlaybackNormalize();
 		recorder.PlaybackRewind();

@@ -1,0 +1,8 @@
+using UnityEngine.UI;
+
+/// <summary>
+/// The game's scroll list (a ScrollRect).
+/// </summary>
+public class GameEngineScrollView : ScrollRect
+{
+}

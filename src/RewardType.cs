@@ -1,0 +1,7 @@
+/// <summary>
+/// What an in-app product gives.
+/// </summary>
+public enum RewardType
+{
+	Coins
+}

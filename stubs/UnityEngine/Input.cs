@@ -1,0 +1,100 @@
+// Stand-in for UnityEngine.Input (keyboard, mouse, touches, joysticks), written for this project; only the members
+// the game's scripts use. The state is driven by UnityEngine.StandIn.InputDriver.
+using System.Collections.Generic;
+using UnityEngine.StandIn;
+
+namespace UnityEngine
+{
+	public enum KeyCode
+	{
+		None = 0, Backspace = 8, Tab = 9, Return = 13, Escape = 27, Space = 32, Period = 46, Slash = 47,
+		Alpha0 = 48, Alpha1 = 49, Alpha2 = 50, Alpha3 = 51, Alpha4 = 52, Alpha5 = 53, Alpha6 = 54, Alpha7 = 55, Alpha8 = 56, Alpha9 = 57,
+		A = 97, B = 98, C = 99, D = 100, E = 101, F = 102, G = 103, H = 104, I = 105, J = 106, K = 107, L = 108, M = 109,
+		N = 110, O = 111, P = 112, Q = 113, R = 114, S = 115, T = 116, U = 117, V = 118, W = 119, X = 120, Y = 121, Z = 122,
+		KeypadEnter = 271, UpArrow = 273, DownArrow = 274, RightArrow = 275, LeftArrow = 276,
+		PageUp = 280, PageDown = 281, RightShift = 303, LeftShift = 304, RightControl = 305, LeftControl = 306,
+		RightAlt = 307, LeftAlt = 308,
+		Mouse0 = 323, Mouse1 = 324, Mouse2 = 325,
+	}
+
+	public enum TouchPhase { Began = 0, Moved = 1, Stationary = 2, Ended = 3, Canceled = 4 }
+
+	public struct Touch
+	{
+		public Vector2 position { get; set; }
+		public TouchPhase phase { get; set; }
+		public int fingerId { get; set; }
+	}
+
+	public static class Input
+	{
+		public static bool GetKey(KeyCode key) => InputDriver.held.Contains(key);
+		public static bool GetKeyDown(KeyCode key) => InputDriver.down.Contains(key);
+		public static bool GetKeyUp(KeyCode key) => InputDriver.up.Contains(key);
+
+		public static bool GetMouseButton(int button) => GetKey(KeyCode.Mouse0 + button);
+		public static bool GetMouseButtonDown(int button) => GetKeyDown(KeyCode.Mouse0 + button);
+		public static bool GetMouseButtonUp(int button) => GetKeyUp(KeyCode.Mouse0 + button);
+		public static Vector3 mousePosition => InputDriver.mouse;
+
+		public static bool anyKeyDown => InputDriver.down.Count > 0;
+
+		public static bool touchSupported => false;
+		public static int touchCount => 0;
+		public static Touch GetTouch(int index) => throw new System.ArgumentException("Index out of bounds.");
+
+		public static string[] GetJoystickNames() => InputDriver.joysticks.ToArray();
+	}
+}
+
+namespace UnityEngine.StandIn
+{
+	// Presses keys and moves the mouse for the host and the tests. A key pressed before frame N reads
+	// GetKeyDown during frame N only; GetKey while held.
+	public static class InputDriver
+	{
+		internal static readonly HashSet<KeyCode> held = new HashSet<KeyCode>();
+		internal static HashSet<KeyCode> down = new HashSet<KeyCode>();
+		internal static HashSet<KeyCode> up = new HashSet<KeyCode>();
+		static HashSet<KeyCode> nextDown = new HashSet<KeyCode>();
+		static HashSet<KeyCode> nextUp = new HashSet<KeyCode>();
+		internal static Vector3 mouse;
+		internal static readonly List<string> joysticks = new List<string>();
+
+		public static void Press(KeyCode key)
+		{
+			if (held.Add(key)) nextDown.Add(key);
+		}
+
+		public static void Release(KeyCode key)
+		{
+			if (held.Remove(key)) nextUp.Add(key);
+		}
+
+		public static void SetMouse(Vector3 position, bool buttonDown)
+		{
+			mouse = position;
+			if (buttonDown) Press(KeyCode.Mouse0); else Release(KeyCode.Mouse0);
+		}
+
+		public static void SetJoysticks(params string[] names)
+		{
+			joysticks.Clear();
+			joysticks.AddRange(names);
+		}
+
+		// start of a frame: presses made since the last frame become this frame's "down"/"up"
+		internal static void BeginFrame()
+		{
+			var d = down; d.Clear(); down = nextDown; nextDown = d;
+			var u = up; u.Clear(); up = nextUp; nextUp = u;
+		}
+
+		internal static void Clear()
+		{
+			held.Clear(); down.Clear(); up.Clear(); nextDown.Clear(); nextUp.Clear();
+			mouse = Vector3.zero;
+			joysticks.Clear();
+		}
+	}
+}
