@@ -158,7 +158,7 @@ public static class GameScene
 		{
 			GameObject court = Obj(no == 1 ? "Court" : "Graveyard", locations.transform);
 			court.transform.rotation = Quaternion.Euler(90, 0, 0);
-			court.AddComponent<SpriteRenderer>().sprite = UnityEngine.Sprite.Create(texture, new Rect(0, 0, 2800, 1500), new Vector2(0.5f, 0.5f), 100);
+			court.AddComponent<SpriteRenderer>().sprite = UnityEngine.Sprite.Create(texture, new Rect(0, 0, 2800, 1500), new Vector2(0.5f, 0.5f));
 			Location location = court.AddComponent<Location>();
 			location.no = no;
 			location.FieldObjects = Obj(court.name + "Objects", locations.transform);

@@ -82,6 +82,7 @@ public static class LoadingScene
 		m.menuGameMode = gameMode;
 		m.backToMenus = new Menu[] { gameMode, editTeams, season };
 		m.buttonPlay = Btn("ButtonPlay", m.transform, "Play", m.OnPlayClicked);
+		m.initialSelectables.Add(m.buttonPlay);
 		m.buttonMoreGames = Btn("ButtonMoreGames", m.transform, "More games", m.OnMoreGamesClicked);
 		m.buttonAudio = Btn("ButtonAudio", m.transform, "Sound", m.OnAudioClicked);
 		m.imageSoundOn = Add<Image>("ImageSoundOn", m.buttonAudio.transform);
@@ -192,6 +193,7 @@ public static class LoadingScene
 	static NodeRewardItem BuildRewardNode()
 	{
 		NodeRewardItem n = Add<NodeRewardItem>("NodeRewardItem", templates);
+		n.rewardMenu = reward;
 		n.gameObject.AddComponent<Image>();
 		n.labelName = Label("LabelName", n.transform, "");
 		n.labelDescription = Label("LabelDescription", n.transform, "");
@@ -237,6 +239,8 @@ public static class LoadingScene
 		m.prefabPanelSeasonNode = Template<PanelSeasonSmallPreviewNode>();
 		m.prefabPanelSeasonNode.gameObject.AddComponent<Button>();
 		m.prefabPanelEditTeamNode = Template<PanelEditTeamNode>();
+		m.buttonNext = Btn("ButtonNext", m.transform, "Next", m.OnNextClicked);
+		Btn("ButtonBack", m.transform, "Back", m.OnBackClicked);
 	}
 
 	static void BuildGameSettings()
@@ -247,10 +251,15 @@ public static class LoadingScene
 		m.cameraCharacterPreviewRight = PreviewCamera("CameraCharacterPreviewRight", m.transform);
 		m.cameraCharacterPreviewLeftGirl = PreviewCamera("CameraCharacterPreviewLeftGirl", m.transform);
 		m.cameraCharacterPreviewRightGirl = PreviewCamera("CameraCharacterPreviewRightGirl", m.transform);
+		m.buttonNext = Btn("ButtonNext", m.transform, "Next", m.OnNextClicked);
+		Btn("ButtonBack", m.transform, "Back", m.OnBackClicked);
 	}
 
 	static void BuildSelectSide()
 	{
+		MenuSelectSide m = selectSide;
+		m.buttonNext = Btn("ButtonNext", m.transform, "Next", m.OnNextClicked);
+		Btn("ButtonBack", m.transform, "Back", m.OnBackClicked);
 	}
 
 	static void BuildSeason()
@@ -262,13 +271,16 @@ public static class LoadingScene
 		m.prefabSeasonNode = Template<PanelSeasonNode>();
 		m.prefabTeamNode = Template<PanelTeamNode>();
 		m.prefabRoundTableEntry = Template<PanelRoundTableEntry>();
+		m.buttonNext = Btn("ButtonNext", m.transform, "Next", m.OnNextClicked);
+		Btn("ButtonBack", m.transform, "Back", m.OnBackClicked);
 	}
 
-	// The cross-promotion view (AndroidInteraction finds "Canvas", "Image", "Content" with "Itemone".."Itemthree"
-	// and "ContentButton" by name) and the "Canvsa" canvas. They are kept across scene loads, so a reload of this
-	// scene does not build them again.
+	// The "Canvsa" canvas and the cross-promotion view (AndroidInteraction finds "Canvas", "Image", "Content" with
+	// "Itemone".."Itemthree" and "ContentButton" by name). The view is kept across scene loads, so a reload of this
+	// scene does not build it again.
 	static void BuildAndroid()
 	{
+		Obj("Canvsa", null).AddComponent<Canvas>();
 		if (Object.FindObjectOfType<AndroidInteraction>() != null) {
 			return;
 		}
@@ -285,7 +297,6 @@ public static class LoadingScene
 		}
 		Obj("ContentButton", view);
 		Btn("ButtonClose", view, "Close", android.Showdalbetrapush);
-		Obj("Canvsa", null).AddComponent<Canvas>();
 	}
 
 	// The dialog prefab that menus instantiate and push.

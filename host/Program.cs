@@ -17,7 +17,7 @@ public static class Host
 	{
 		string scene = args.Length > 0 ? args[0] : "Loading";
 		Scenes.RegisterAll();
-		ReplacementServer.StartAndMap();
+		ReplacementServer.StartAndMap(ReplacementServer.UrlsIn(typeof(AndroidInteraction)));
 		Engine.LoadScene(scene);
 		Engine.RunFrames(2);
 		List<string> lines = new List<string>();

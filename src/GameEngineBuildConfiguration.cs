@@ -1,10 +1,7 @@
-using System;
-
 /// <summary>
 /// The build's settings and feature flags (GameEngine.buildConfiguration), read from the game
 /// data Resources/BuildConfiguration.json.
 /// </summary>
-[Serializable]
 public class GameEngineBuildConfiguration
 {
 	// "x.y.z", compared with System.Version.

@@ -13,7 +13,21 @@ public class GameEngineDevice : GameEngineSingleton<GameEngineDevice>
 	{
 		get
 		{
-			return Application.platform.ToString();
+			switch (Application.platform)
+			{
+			case RuntimePlatform.Android:
+				return "Android";
+			case RuntimePlatform.IPhonePlayer:
+				return "iOS";
+			case RuntimePlatform.OSXPlayer:
+			case RuntimePlatform.OSXEditor:
+				return "Mac";
+			case RuntimePlatform.WindowsPlayer:
+			case RuntimePlatform.WindowsEditor:
+				return "Windows";
+			default:
+				return "Linux";
+			}
 		}
 	}
 

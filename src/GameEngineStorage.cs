@@ -98,7 +98,6 @@ public class GameEngineStorage : GameEngineSingleton<GameEngineStorage>
 		byte[] binary;
 		byte[] metaData;
 		plist_.GetBytes(out binary, out metaData, null);
-		Directory.CreateDirectory(Application.persistentDataPath);
 		File.WriteAllBytes(GetAbsoluteStoragePath(kFileName), binary);
 	}
 

@@ -172,6 +172,7 @@ public class MenuReward : Menu {
     {
         GameEngineSingleton<GameEngineAudio>.Instance.PlayBackgroundMusic();
         noVideoText.SetActive(true);
+        onADReward = null;
         // The string must match NoVideoreward_hide exactly, including case.
         Invoke("NoVideoreward_hide", 1.5f);
     }

@@ -1664,7 +1664,7 @@ public class Stick : MonoBehaviour {
 	}
 	public void doReceive(bool dojump)
 	{
-		if (receive > 0)
+		if (receive > 0 || isPhysics())
 			return;
 
 		resetStats();

@@ -5,20 +5,14 @@ using UnityEngine;
 /// <summary>
 /// A team of the game data: names, kit colours, strength and logo. Name, short name, the first kit
 /// and the logo can be edited in the team editor: the edits are kept in storage under the team's
-/// number (so they survive a restart) and Revert() restores the game data (the default* fields).
-/// The table fields are filled by the season sort.
+/// number (so they survive a restart) over the game data in TeamDefinitionData, and Revert()
+/// drops them. The table fields are filled by the season sort.
 /// </summary>
-public class TeamDefinition : ScriptableObject {
+public class TeamDefinition : TeamDefinitionData {
 	public int no;
-	public string defaultNameTeam;
-	public string defaultNameShort;
-	public Sprite defaultLogo;
 	public bool isWoman;
 	public int offense;
 	public int defense;
-	public Color defaultColShirt1;
-	public Color defaultColPants1;
-	public Color defaultColSocks1;
 	public Color colShirt2;
 	public Color colPants2;
 	public Color colSocks2;
@@ -71,39 +65,39 @@ public class TeamDefinition : ScriptableObject {
 			color.b.ToString("R", CultureInfo.InvariantCulture), color.a.ToString("R", CultureInfo.InvariantCulture) }));
 	}
 
-	public string nameTeam {
-		get { return GetText("nameTeam", defaultNameTeam); }
+	public new string nameTeam {
+		get { return GetText("nameTeam", base.nameTeam); }
 		set { Edits(true).setString("nameTeam", value); }
 	}
 
-	public string nameShort {
-		get { return GetText("nameShort", defaultNameShort); }
+	public new string nameShort {
+		get { return GetText("nameShort", base.nameShort); }
 		set { Edits(true).setString("nameShort", value); }
 	}
 
-	public Color colShirt1 {
-		get { return GetColor("colShirt1", defaultColShirt1); }
+	public new Color colShirt1 {
+		get { return GetColor("colShirt1", base.colShirt1); }
 		set { SetColor("colShirt1", value); }
 	}
 
-	public Color colPants1 {
-		get { return GetColor("colPants1", defaultColPants1); }
+	public new Color colPants1 {
+		get { return GetColor("colPants1", base.colPants1); }
 		set { SetColor("colPants1", value); }
 	}
 
-	public Color colSocks1 {
-		get { return GetColor("colSocks1", defaultColSocks1); }
+	public new Color colSocks1 {
+		get { return GetColor("colSocks1", base.colSocks1); }
 		set { SetColor("colSocks1", value); }
 	}
 
 	/// <summary>
 	/// The sprite of the PNG given to SetSpritePath, else the game data's logo.
 	/// </summary>
-	public Sprite logo {
+	public new Sprite logo {
 		get {
 			string path = GetText("logo", null);
 			if (path == null) {
-				return defaultLogo;
+				return base.logo;
 			}
 			if (path != loadedLogoPath) {
 				Texture2D texture = new WWW("file://" + path).texture;

@@ -120,8 +120,7 @@ public class AndroidTests : IDisposable
 		TestWorld.Do("MenuMain OnPlayClicked");
 		TestWorld.Do("MenuButtonGameModeSeason OnClicked");
 		MenuGameModeSeason season = MenuGameModeSeason.instance;
-		SeasonDefinition selected = season.selectedSeason;
-		int left = selected.GetVideosToWatchLeft();
+		Func<int> watched = () => GameEngineSingleton<GameEngineStorage>.Instance.plist.getInt("SeasonVideosWatched." + season.selectedSeason.seasonName, 0);
 		season.OnWatchVideoClicked();
 		Assert.Equal("ShowVideolAd", AndroidPlugin.Calls.Last());
 		Assert.False(Bridge.isshowcido);
@@ -131,10 +130,10 @@ public class AndroidTests : IDisposable
 		Assert.Null(AndroidInteraction.videoType);
 		TestWorld.Do("wait 1.5");
 		Assert.False(season.noVideoText.activeSelf);
-		Assert.Equal(left, selected.GetVideosToWatchLeft());
+		Assert.Equal(0, watched());
 		season.OnWatchVideoClicked();
 		AndroidPlugin.AnswerVideoSuccess();
-		Assert.Equal(left - 1, selected.GetVideosToWatchLeft());
+		Assert.Equal(1, watched());
 		Assert.Null(AndroidInteraction.videoType);
 	}
 

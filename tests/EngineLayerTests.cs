@@ -120,6 +120,18 @@ public class EngineLayerTests
 		Assert.Equal(new[] { 2, 1, 3 }, players.Take(3).Select(profile.ComputeRankingRound));
 	}
 
+	[Fact]
+	public void RatingOpensTheStorePageOnceAfterTheFifthStatsScreen()
+	{
+		TestWorld.Start("Loading");
+		int before = AppRecord.OpenedUrls.Count;
+		for (int i = 1; i <= 6; i++) {
+			GameEngineSingleton<GameEngine>.Instance.AskToRateApp(false);
+			Assert.Equal(i >= 5 ? 1 : 0, AppRecord.OpenedUrls.Count - before);
+		}
+		Assert.Equal(GameEngine.buildConfiguration.appStoreURL, AppRecord.OpenedUrls.Last());
+	}
+
 	static byte[] SaveList(string version, int playedSeconds, string fileName)
 	{
 		GameEnginePropertyList list = new GameEnginePropertyList();

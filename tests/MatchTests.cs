@@ -36,7 +36,9 @@ public class MatchTests : IDisposable
 		pp.playersTeam = new[] { Game.Team.Team1, Game.Team.NotSet, Game.Team.NotSet, Game.Team.NotSet };
 		if (setup != null) setup(pp);
 		Engine.LoadScene("Game");
-		Engine.RunFrames(2);
+		Engine.RunFrames(70);
+		// A button skips the cheerleaders' intro.
+		Hold(KeyCode.LeftControl, 2);
 		return Game;
 	}
 
@@ -54,7 +56,15 @@ public class MatchTests : IDisposable
 		InputDriver.Press(key);
 		Engine.RunFrames(frames);
 		InputDriver.Release(key);
-		Engine.RunFrames(1);
+		Engine.RunFrames(2);
+	}
+
+	// The player's team has the ball in play, controlled by the player, past the first moment of
+	// possession (the shoot button is ignored then).
+	static bool PlayerHasBall(Game game)
+	{
+		Stick holder = game.HasBall();
+		return holder != null && holder.team == Game.Team.Team1 && game.isGameRunning && holder.canRun() && game.HasCtrl(holder.KI) && game.timeShot < 22.9f;
 	}
 
 	// Ends the running period soon: the clock is set to its last second.
@@ -126,7 +136,7 @@ public class MatchTests : IDisposable
 		Assert.NotSame(player, game.HasBall());
 		Assert.True(game.stat_passes[1] > passes || game.getBall == -1);
 
-		Assert.True(RunUntil(() => game.HasBall() != null && game.HasBall().team == Game.Team.Team1 && game.HasBall().canRun(), 60));
+		Assert.True(RunUntil(() => PlayerHasBall(game), 60));
 		int shots = game.stat_shots[1];
 		InputDriver.Press(KeyCode.LeftAlt);
 		Engine.RunFrames(30);
@@ -141,8 +151,9 @@ public class MatchTests : IDisposable
 	{
 		Game game = Match("QuickGame");
 		Assert.True(RunUntil(() => game.HasBall() != null && game.HasBall().team == Game.Team.Team1 && game.isGameRunning && game.HasCtrl(game.hasBall), 120));
-		Assert.True(RunUntil(() => game.throwin == (int)Game.Out.Throwin2 || game.HasBall() == null, 14));
-		Assert.Equal((int)Game.Out.Throwin2, game.throwin);
+		Assert.Equal(24, game.timeShot, 0);
+		game.timeShot = 1;
+		Assert.True(RunUntil(() => game.throwin == (int)Game.Out.Throwin2, 4));
 	}
 
 	[Fact]
@@ -171,9 +182,12 @@ public class MatchTests : IDisposable
 		Assert.True(RunUntil(() => game.HasBall() != null && game.HasBall().team == Game.Team.Team1 && game.isGameRunning, 120));
 		game.shotPoints = 3;
 		ScoreNow(game);
-		Assert.True(RunUntil(() => game.HasBall() != null && game.HasBall().team == Game.Team.Team1 && game.isGameRunning, 60));
+		Assert.True(RunUntil(() => PlayerHasBall(game), 60));
 		Stick dunker = game.HasBall();
 		dunker.pos3d = dunker.runTo = new Vector3(10.5f, 0, 0);
+		foreach (Stick defender in Engine.SceneObjects().Select(g => g.GetComponent<Stick>()).Where(s => s != null && s.team == Game.Team.Team2)) {
+			defender.pos3d = defender.runTo = new Vector3(0, 0, defender.pos3d.z);
+		}
 		Hold(KeyCode.LeftAlt, 2);
 		Assert.NotEqual(0, dunker.dunk);
 		Assert.True(RunUntil(() => game.goal != 0, 5));
@@ -212,7 +226,7 @@ public class MatchTests : IDisposable
 	{
 		SeasonDefinition season = null;
 		Game game = Match("Season", pp => {
-			season = pp.selectedGameModeDefinition.seasonDefinition;
+			season = pp.selectedGameModeDefinition.seasonDefinition = pp.seasonDefinitions[0];
 			pp.selectedTeam1 = season.teams[0];
 			pp.selectedTeam2 = season.teams[1];
 		});

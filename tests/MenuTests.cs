@@ -33,6 +33,7 @@ public class MenuTests
 		MenuMain main = Find<MenuMain>("MenuMain");
 		Assert.Same(main, Manager.CurrentMenu);
 		Assert.StartsWith("[MenuMain] Main menu | Play", TestWorld.Screen());
+		Assert.Same(main.buttonPlay.gameObject, GameEngineSingleton<GameEngineInput>.Instance.selectedGameObject);
 		Assert.True(!Audio.audioSourceBackground.mute && Audio.audioSourceBackground.volume == 1);
 		Assert.True(main.background.backgroundMain.gameObject.activeSelf && !main.background.background.gameObject.activeSelf);
 		TestWorld.Do("MenuMain OnAudioClicked");
@@ -56,7 +57,7 @@ public class MenuTests
 		Assert.False(main.menuMoreGames.gameObject.activeSelf);
 		TestWorld.Do("MenuMain OnAskQuit");
 		Assert.Contains("ExitGame", AndroidPlugin.Calls);
-		TestWorld.Do("MenuMain OnPlayClicked");
+		TestWorld.Do("key Return");
 		Assert.Same(main.menuGameMode, Manager.CurrentMenu);
 		Assert.False(main.gameObject.activeSelf);
 		Assert.True(main.background.background.gameObject.activeSelf && !main.background.backgroundMain.gameObject.activeSelf);
@@ -199,10 +200,11 @@ public class MenuTests
 		Assert.Equal(GameEngineSingleton<RewardManager>.Instance.rewardItems.Count, Rows.Count);
 		Assert.Equal(Rows.Select(r => r.rewardItem.unlocked).OrderBy(u => u), Rows.Select(r => r.rewardItem.unlocked));
 		Assert.True(Storage.getBool("HasVisitedRewardsMenu", false));
-		foreach (var (item, button) in new[] { ("DunkReverse", "ButtonLikeFacebook"), ("DunkBetween", "ButtonLikeTwitter"), ("BallRated", "ButtonRate") }) {
+		foreach (var (item, button, click) in new (string, string, System.Action<NodeRewardItem>)[] {
+			("DunkReverse", "ButtonLikeFacebook", r => r.OnLikeFacebook()), ("DunkBetween", "ButtonLikeTwitter", r => r.OnLikeTwitter()), ("BallRated", "ButtonRate", r => r.OnRateApp()) }) {
 			NodeRewardItem row = Row(item);
 			Assert.True(row.transform.Find(button).gameObject.activeSelf);
-			typeof(NodeRewardItem).GetMethod(new Dictionary<string, string> { ["ButtonLikeFacebook"] = "OnLikeFacebook", ["ButtonLikeTwitter"] = "OnLikeTwitter", ["ButtonRate"] = "OnRateApp" }[button]).Invoke(row, null);
+			click(row);
 			Assert.True(Item(item).unlocked);
 			Assert.True(row.buttonRewardOnOffState.gameObject.activeSelf && !row.transform.Find(button).gameObject.activeSelf);
 		}
@@ -214,18 +216,18 @@ public class MenuTests
 		OpenRewards();
 		NodeRewardItem row = Row("GameModeSeason");
 		Assert.Equal("还剩3 场视频", row.labelVideosLeft.text);
-		row.OnVideoWatchClicked();
-		AndroidPlugin.AnswerVideoSuccess();
-		Assert.Equal(1, Item("GameModeSeason").videosWatched);
-		Assert.Equal("还剩2 场视频", row.labelVideosLeft.text);
 		TestWorld.Do("MenuReward UpdateItems");
-		Row("GameModeSeason").OnVideoWatchClicked();
+		row.OnVideoWatchClicked();
 		TestWorld.Do("wait 0.1");
+		Assert.Equal(new[] { "ShowVideolAd" }, AndroidPlugin.Calls);
 		Assert.Contains("No video available", TestWorld.Screen());
-		Assert.Equal(2, AndroidPlugin.Calls.Count(c => c == "ShowVideolAd"));
 		TestWorld.Do("wait 1.5");
 		Assert.DoesNotContain("No video available", TestWorld.Screen());
+		row.OnVideoWatchClicked();
+		AndroidPlugin.AnswerVideoSuccess();
+		TestWorld.Do("wait 0.1");
 		Assert.Equal(1, Item("GameModeSeason").videosWatched);
+		Assert.Equal("还剩2 场视频", row.labelVideosLeft.text);
 	}
 
 	[Fact]

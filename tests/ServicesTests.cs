@@ -9,8 +9,12 @@ using Xunit;
 public class ServicesTests
 {
 	// A fresh world with its own empty storage folder; the singletons load again on first use.
+	// A match left by an earlier test is taken off the static events first, as leaving it through
+	// the pause menu would.
 	static void FreshWorld()
 	{
+		GameObject game = GameObject.Find("Game");
+		if (game != null) game.GetComponent<Game>().RemoveDelegates();
 		Engine.Reset();
 		Engine.PersistentDataPath = Path.Combine(Path.GetTempPath(), "game-tests", Guid.NewGuid().ToString("N"));
 	}
@@ -20,6 +24,13 @@ public class ServicesTests
 		FreshWorld();
 		GameEngineSingleton<PlayerProfile>.Initialize();
 		return GameEngineSingleton<RewardManager>.Instance;
+	}
+
+	static void Account(RewardManager rewards, RewardConditionType type, int times)
+	{
+		for (int i = 0; i < times; i++) {
+			rewards.AccountForReward(type);
+		}
 	}
 
 	static RewardItem Item(RewardManager rewards, string name)
@@ -65,16 +76,16 @@ public class ServicesTests
 		Action<RewardItem> onUnlocked = item => unlocked.Add(item);
 		RewardManager.OnRewardItemUnlocked += onUnlocked;
 		try {
-			// GameModeSeason: 3 games played, counted over all games.
+			// GameModeSeason: a number of games played, counted over all games.
 			RewardItem season = Item(rewards, "GameModeSeason");
-			rewards.AccountForReward(RewardConditionType.GamesPlayed);
-			rewards.AccountForReward(RewardConditionType.GamesPlayed);
+			int required = season.conditions[0].valueRequired;
+			Account(rewards, RewardConditionType.GamesPlayed, required - 1);
 			Assert.False(season.unlocked);
-			rewards.AccountForReward(RewardConditionType.GamesPlayed);
+			Account(rewards, RewardConditionType.GamesPlayed, 1);
 			Assert.True(season.unlocked);
 			Assert.Equal(new[] { season }, unlocked);
 			Assert.True(rewards.isNewRewardAvailable);
-			Assert.Equal(3, rewards.RewardCount(RewardConditionType.GamesPlayed));
+			Assert.Equal(required, rewards.RewardCount(RewardConditionType.GamesPlayed));
 		} finally {
 			RewardManager.OnRewardItemUnlocked -= onUnlocked;
 		}
@@ -84,15 +95,15 @@ public class ServicesTests
 	public void PerGameConditionCountsOnlyFromStartNewGame()
 	{
 		RewardManager rewards = Rewards();
-		// DunkWindmill: 3 dunks in one game.
+		// DunkWindmill: a number of dunks in one game; the dunks before the game don't count.
 		RewardItem windmill = Item(rewards, "DunkWindmill");
-		rewards.AccountForReward(RewardConditionType.Dunks);
-		rewards.AccountForReward(RewardConditionType.Dunks);
+		int required = windmill.conditions[0].valueRequired;
+		Assert.True(windmill.conditions[0].perGame);
+		Account(rewards, RewardConditionType.Dunks, required - 1);
 		rewards.StartNewGame();
-		rewards.AccountForReward(RewardConditionType.Dunks);
-		rewards.AccountForReward(RewardConditionType.Dunks);
+		Account(rewards, RewardConditionType.Dunks, required - 1);
 		Assert.False(windmill.unlocked);
-		rewards.AccountForReward(RewardConditionType.Dunks);
+		Account(rewards, RewardConditionType.Dunks, 1);
 		Assert.True(windmill.unlocked);
 	}
 

@@ -1,8 +1,10 @@
 // Stand-in for Unity's Animator (Mecanim): a small state machine per layer. SetTrigger, SetInteger and Play
 // enter a state; a state runs for its length (default AnimatorStates.DefaultLength) and then ends, going back
-// to the layer's default state. The controller data a project would keep in its animator controller asset
-// (which int value leads to which state, lengths, looping states, animation events) is set through
-// UnityEngine.StandIn.AnimatorStates.
+// to the layer's default state. What a project keeps in its animator controller assets (default states,
+// lengths, looping states, which int value leads to which state, animation events) is set per controller
+// name through UnityEngine.StandIn.AnimatorStates; an Animator uses the one named like its
+// runtimeAnimatorController. Animation events are sent to the Animator's GameObject. The player loop calls
+// Animator.UpdateAll once per frame.
 using System.Collections.Generic;
 using System.Runtime.CompilerServices;
 
@@ -53,22 +55,21 @@ namespace UnityEngine
 		}
 
 		static readonly List<Animator> all = new List<Animator>();
-		static readonly HashSet<Animator> known = new HashSet<Animator>(ReferenceEqualityComparer.Instance);
 		// Keyed by identity, so a cloned Animator starts with a fresh state machine.
 		static readonly ConditionalWeakTable<Animator, Data> data = new ConditionalWeakTable<Animator, Data>();
 
 		Avatar avatarValue;
 		RuntimeAnimatorController controllerValue;
 
-		public Animator()
+		internal Animator()
 		{
-			Use();
+			all.Add(this);
 		}
 
 		public RuntimeAnimatorController runtimeAnimatorController
 		{
 			get { return controllerValue; }
-			set { Use(); controllerValue = value; }
+			set { controllerValue = value; }
 		}
 
 		StandIn.AnimatorStates States
@@ -79,20 +80,17 @@ namespace UnityEngine
 		public Avatar avatar
 		{
 			get { return avatarValue; }
-			set { Use(); avatarValue = value; }
+			set { avatarValue = value; }
 		}
 
-		Data Use()
+		Data Machine()
 		{
-			if (known.Add(this)) {
-				all.Add(this);
-			}
 			return data.GetValue(this, a => new Data { layers = new Layer[0] });
 		}
 
 		Layer GetLayer(int index)
 		{
-			Data d = Use();
+			Data d = Machine();
 			if (index >= d.layers.Length) {
 				Layer[] layers = new Layer[index + 1];
 				for (int i = 0; i < layers.Length; i++) {
@@ -138,17 +136,17 @@ namespace UnityEngine
 
 		public void SetTrigger(string name)
 		{
-			Use().triggers.Add(name);
+			Machine().triggers.Add(name);
 		}
 
 		public void ResetTrigger(string name)
 		{
-			Use().triggers.Remove(name);
+			Machine().triggers.Remove(name);
 		}
 
 		public void SetInteger(string name, int value)
 		{
-			Data d = Use();
+			Data d = Machine();
 			int old;
 			if (d.ints.TryGetValue(name, out old) && old == value) {
 				return;
@@ -160,14 +158,14 @@ namespace UnityEngine
 		// Enters the state at once, without a transition.
 		public void Play(string stateName, int layer)
 		{
-			Use().triggers.Remove(stateName);
+			Machine().triggers.Remove(stateName);
 			Enter(GetLayer(layer), stateName, 0);
 		}
 
 		// Back to the default states; parameters are kept.
 		public void Rebind()
 		{
-			Data d = Use();
+			Data d = Machine();
 			d.triggers.Clear();
 			for (int i = 0; i < d.layers.Length; i++) {
 				Enter(d.layers[i], States.DefaultState(i), 0);
@@ -187,7 +185,6 @@ namespace UnityEngine
 			foreach (Animator animator in all.ToArray()) {
 				if (animator == null) {
 					all.Remove(animator);
-					known.Remove(animator);
 					continue;
 				}
 				if (animator.enabled && animator.gameObject.activeInHierarchy) {
@@ -198,7 +195,8 @@ namespace UnityEngine
 
 		void Step(float dt)
 		{
-			Data d = Use();
+			Data d = Machine();
+			GetLayer(0);
 			foreach (string trigger in d.triggers) {
 				int layerIndex = States.LayerOf(trigger);
 				Layer layer = GetLayer(layerIndex);

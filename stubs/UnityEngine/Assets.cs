@@ -125,7 +125,6 @@ namespace UnityEngine
 
 		public Texture2D texture => tex;
 		public Rect rect => rectValue;
-		public float pixelsPerUnit => ppu;
 
 		// Local bounds in world units: the rect's size divided by pixels per unit, centred by the pivot.
 		public Bounds bounds

@@ -56,7 +56,6 @@ namespace UnityEngine
 		internal MessageTable messages;
 
 		public Coroutine StartCoroutine(IEnumerator routine) => Engine.StartCoroutine(this, routine);
-		public void StopAllCoroutines() => Engine.StopCoroutines(this);
 
 		public void Invoke(string methodName, float time) => Engine.AddInvoke(this, methodName, time, -1f);
 		public void InvokeRepeating(string methodName, float time, float repeatRate) => Engine.AddInvoke(this, methodName, time, repeatRate);
@@ -64,7 +63,5 @@ namespace UnityEngine
 		public void CancelInvoke(string methodName) => Engine.CancelInvoke(this, methodName);
 		public bool IsInvoking(string methodName) => Engine.IsInvoking(this, methodName);
 		public bool IsInvoking() => Engine.IsInvoking(this, null);
-
-		public static void print(object message) => Debug.Log(message);
 	}
 }

@@ -14,8 +14,6 @@ namespace UnityEngine
 
 		public virtual string name { get => objectName; set => objectName = value; }
 
-		public int GetInstanceID() => instanceId;
-
 		internal static bool IsNull(Object o) => (object)o == null || o.isDestroyed;
 
 		public static bool operator ==(Object a, Object b)

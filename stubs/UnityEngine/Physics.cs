@@ -10,10 +10,7 @@ namespace UnityEngine
 {
 	public enum ForceMode
 	{
-		Force,
-		Acceleration,
-		Impulse,
-		VelocityChange
+		Impulse
 	}
 
 	public class PhysicMaterial : Object
@@ -32,8 +29,10 @@ namespace UnityEngine
 	{
 		static readonly List<Collider> all = new List<Collider>();
 		PhysicMaterial materialValue;
+		// 1 when the collider belongs to a Rigidbody (on it or above it), -1 when static, 0 not known yet.
+		int attached;
 
-		public Collider()
+		internal Collider()
 		{
 			all.Add(this);
 		}
@@ -42,7 +41,15 @@ namespace UnityEngine
 		internal static List<Collider> Static()
 		{
 			all.RemoveAll(c => c == null);
-			return all.FindAll(c => c.gameObject.activeInHierarchy && c.name != "FloorPhysic" && c.GetComponentInParent<Rigidbody>() == null);
+			return all.FindAll(c => c.IsStatic() && c.gameObject.activeInHierarchy && c.name != "FloorPhysic");
+		}
+
+		bool IsStatic()
+		{
+			if (attached == 0) {
+				attached = GetComponentInParent<Rigidbody>() != null ? 1 : -1;
+			}
+			return attached < 0;
 		}
 
 		public PhysicMaterial material
@@ -89,7 +96,6 @@ namespace UnityEngine
 	public class Rigidbody : Component
 	{
 		static readonly List<Rigidbody> all = new List<Rigidbody>();
-		static readonly HashSet<Rigidbody> known = new HashSet<Rigidbody>(ReferenceEqualityComparer.Instance);
 
 		Vector3 velocityValue;
 		Vector3 angularVelocityValue;
@@ -98,41 +104,33 @@ namespace UnityEngine
 		bool onFloor;
 		readonly HashSet<Collider> touching = new HashSet<Collider>();
 
-		public Rigidbody()
+		internal Rigidbody()
 		{
-			Use();
-		}
-
-		Rigidbody Use()
-		{
-			if (known.Add(this)) {
-				all.Add(this);
-			}
-			return this;
+			all.Add(this);
 		}
 
 		public Vector3 velocity
 		{
 			get { return velocityValue; }
-			set { Use().velocityValue = value; }
+			set { velocityValue = value; }
 		}
 
 		public Vector3 angularVelocity
 		{
 			get { return angularVelocityValue; }
-			set { Use().angularVelocityValue = Clamp(value, maxAngular); }
+			set { angularVelocityValue = Clamp(value, maxAngular); }
 		}
 
 		public bool isKinematic
 		{
 			get { return kinematic; }
-			set { Use().kinematic = value; }
+			set { kinematic = value; }
 		}
 
 		public float maxAngularVelocity
 		{
 			get { return maxAngular; }
-			set { Use().maxAngular = value; }
+			set { maxAngular = value; }
 		}
 
 		public Vector3 position
@@ -143,25 +141,17 @@ namespace UnityEngine
 		// ForceMode.Force on a body of mass 1.
 		public void AddForce(float x, float y, float z)
 		{
-			Use();
 			if (!kinematic) {
 				velocityValue = velocityValue + new Vector3(x, y, z) * Time.fixedDeltaTime;
 			}
 		}
 
-		// Unit inertia.
+		// An impulse on unit inertia.
 		public void AddTorque(float x, float y, float z, ForceMode mode)
 		{
-			Use();
-			if (kinematic) {
-				return;
+			if (!kinematic) {
+				angularVelocity = angularVelocityValue + new Vector3(x, y, z);
 			}
-			Vector3 torque = new Vector3(x, y, z);
-			float dt = Time.fixedDeltaTime;
-			if (mode == ForceMode.Force || mode == ForceMode.Acceleration) {
-				torque = torque * dt;
-			}
-			angularVelocity = angularVelocityValue + torque;
 		}
 
 		static Vector3 Clamp(Vector3 v, float max)
@@ -175,7 +165,6 @@ namespace UnityEngine
 			foreach (Rigidbody body in all.ToArray()) {
 				if (body == null) {
 					all.Remove(body);
-					known.Remove(body);
 					continue;
 				}
 				yield return body;
@@ -298,6 +287,9 @@ namespace UnityEngine
 			GameObject floor = null;
 			List<Collider> colliders = null;
 			foreach (Rigidbody body in Rigidbody.Bodies()) {
+				if (body.isKinematic || !body.gameObject.activeInHierarchy) {
+					continue;
+				}
 				if (colliders == null) {
 					floor = GameObject.Find("FloorPhysic");
 					colliders = Collider.Static();

@@ -19,7 +19,7 @@ namespace UnityEngine
 
 		internal static void ClearCache()
 		{
-			foreach (var o in cache.Values) o.isDestroyed = true;
+			foreach (var o in cache.Values) Engine.DestroyNow(o);
 			cache.Clear();
 		}
 
@@ -29,20 +29,12 @@ namespace UnityEngine
 
 		public static Object Load(string path, Type type)
 		{
-			string key = path + "|" + type.FullName;
-			if (cache.TryGetValue(key, out var hit) && !Object.IsNull(hit)) return hit;
-			Object result = LoadUncached(path, type);
-			if (result != null) cache[key] = result;
-			return result;
-		}
-
-		static Object LoadUncached(string path, Type type)
-		{
 			string full = Path.Combine(Root, path);
 			string prefab = full + ".prefab.json";
 			if (File.Exists(prefab))
 			{
-				var go = PrefabLoader.Load(prefab);
+				if (!cache.TryGetValue(path, out var hit) || Object.IsNull(hit)) cache[path] = hit = PrefabLoader.Load(prefab);
+				var go = (GameObject)hit;
 				if (type.IsInstanceOfType(go)) return go;
 				if (typeof(Component).IsAssignableFrom(type)) return go.GetComponent(type);
 				return null;
@@ -58,6 +50,15 @@ namespace UnityEngine
 				break;
 			}
 			if (file == null) return null;
+			string key = path + "|" + type.FullName;
+			if (cache.TryGetValue(key, out var cached) && !Object.IsNull(cached)) return cached;
+			var result = LoadFile(file, full, type);
+			if (result != null) cache[key] = result;
+			return result;
+		}
+
+		static Object LoadFile(string file, string full, Type type)
+		{
 			byte[] data = File.ReadAllBytes(file);
 			string name = Path.GetFileName(full);
 			if (file.EndsWith(".png", StringComparison.OrdinalIgnoreCase) && type != typeof(TextAsset))

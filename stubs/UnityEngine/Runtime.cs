@@ -95,7 +95,12 @@ namespace UnityEngine
 		public static AsyncOperation LoadLevelAsync(string name) => Engine.RequestLoadAsync(name);
 
 		public static void OpenURL(string url) => AppRecord.OpenedUrls.Add(url);
-		public static void Quit() => AppRecord.QuitCalled = true;
+		// Recorded; the scripts get OnApplicationQuit as on a real quit (the loop itself goes on for the tests).
+		public static void Quit()
+		{
+			AppRecord.QuitCalled = true;
+			foreach (var go in Engine.SceneObjects()) Engine.SendMessageTo(go, "OnApplicationQuit");
+		}
 	}
 
 	public static class PlayerPrefs

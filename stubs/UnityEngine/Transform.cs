@@ -10,47 +10,102 @@ namespace UnityEngine
 
 	public class Transform : Component, IEnumerable
 	{
-		internal Vector3 localPos;
-		internal Quaternion localRot = Quaternion.identity;
-		internal Vector3 localScl = Vector3.one;
+		Vector3 lp;
+		Quaternion lr = Quaternion.identity;
+		Vector3 ls = Vector3.one;
 		internal Transform parentTr;
 		internal readonly List<Transform> children = new List<Transform>();
 
+		// World values cached until this transform or an ancestor changes (a clean transform has clean ancestors).
+		bool dirty = true;
+		float m00, m01, m02, m03, m10, m11, m12, m13, m20, m21, m22, m23; // local-to-world
+		Quaternion wr;
+		Vector3 wscale;
+
 		internal Transform() { }
 
-		public Vector3 localPosition { get => localPos; set => localPos = value; }
-		public Quaternion localRotation { get => localRot; set => localRot = value; }
-		public Vector3 localScale { get => localScl; set => localScl = value; }
-		public Vector3 localEulerAngles { get => localRot.eulerAngles; set => localRot = Quaternion.Euler(value); }
+		internal Vector3 localPos { get => lp; set { lp = value; MarkDirty(); } }
+		internal Quaternion localRot { get => lr; set { lr = value; MarkDirty(); } }
+		internal Vector3 localScl { get => ls; set { ls = value; MarkDirty(); } }
+
+		internal void MarkDirty()
+		{
+			if (dirty) return;
+			dirty = true;
+			for (int i = 0; i < children.Count; i++) children[i].MarkDirty();
+		}
+
+		void Clean()
+		{
+			if (!dirty) return;
+			// local matrix: rotation * scale, then translation
+			float x = lr.x, y = lr.y, z = lr.z, w = lr.w;
+			float r00 = 1f - 2f * (y * y + z * z), r01 = 2f * (x * y - w * z), r02 = 2f * (x * z + w * y);
+			float r10 = 2f * (x * y + w * z), r11 = 1f - 2f * (x * x + z * z), r12 = 2f * (y * z - w * x);
+			float r20 = 2f * (x * z - w * y), r21 = 2f * (y * z + w * x), r22 = 1f - 2f * (x * x + y * y);
+			r00 *= ls.x; r10 *= ls.x; r20 *= ls.x;
+			r01 *= ls.y; r11 *= ls.y; r21 *= ls.y;
+			r02 *= ls.z; r12 *= ls.z; r22 *= ls.z;
+			var p = parentTr;
+			if (p == null)
+			{
+				m00 = r00; m01 = r01; m02 = r02; m03 = lp.x;
+				m10 = r10; m11 = r11; m12 = r12; m13 = lp.y;
+				m20 = r20; m21 = r21; m22 = r22; m23 = lp.z;
+				wr = lr;
+				wscale = ls;
+			}
+			else
+			{
+				p.Clean();
+				m00 = p.m00 * r00 + p.m01 * r10 + p.m02 * r20;
+				m01 = p.m00 * r01 + p.m01 * r11 + p.m02 * r21;
+				m02 = p.m00 * r02 + p.m01 * r12 + p.m02 * r22;
+				m10 = p.m10 * r00 + p.m11 * r10 + p.m12 * r20;
+				m11 = p.m10 * r01 + p.m11 * r11 + p.m12 * r21;
+				m12 = p.m10 * r02 + p.m11 * r12 + p.m12 * r22;
+				m20 = p.m20 * r00 + p.m21 * r10 + p.m22 * r20;
+				m21 = p.m20 * r01 + p.m21 * r11 + p.m22 * r21;
+				m22 = p.m20 * r02 + p.m21 * r12 + p.m22 * r22;
+				m03 = p.m00 * lp.x + p.m01 * lp.y + p.m02 * lp.z + p.m03;
+				m13 = p.m10 * lp.x + p.m11 * lp.y + p.m12 * lp.z + p.m13;
+				m23 = p.m20 * lp.x + p.m21 * lp.y + p.m22 * lp.z + p.m23;
+				wr = p.wr * lr;
+				wscale = Vector3.Scale(p.wscale, ls);
+			}
+			dirty = false;
+		}
+
+		public Vector3 localPosition { get => lp; set => localPos = value; }
+		public Quaternion localRotation { get => lr; set => localRot = value; }
+		public Vector3 localScale { get => ls; set => localScl = value; }
+		public Vector3 localEulerAngles { get => lr.eulerAngles; set => localRot = Quaternion.Euler(value); }
 
 		// point in this transform's local space -> world space
-		public Vector3 TransformPoint(Vector3 p)
+		public Vector3 TransformPoint(Vector3 v)
 		{
-			for (var t = this; t != null; t = t.parentTr)
-				p = t.localRot * Vector3.Scale(t.localScl, p) + t.localPos;
-			return p;
+			Clean();
+			return new Vector3(m00 * v.x + m01 * v.y + m02 * v.z + m03, m10 * v.x + m11 * v.y + m12 * v.z + m13, m20 * v.x + m21 * v.y + m22 * v.z + m23);
 		}
 
 		public Vector3 InverseTransformPoint(Vector3 world)
 		{
 			if (parentTr != null) world = parentTr.InverseTransformPoint(world);
-			Vector3 v = Quaternion.Inverse(localRot) * (world - localPos);
-			return new Vector3(Div(v.x, localScl.x), Div(v.y, localScl.y), Div(v.z, localScl.z));
+			Vector3 v = Quaternion.Inverse(lr) * (world - lp);
+			return new Vector3(Div(v.x, ls.x), Div(v.y, ls.y), Div(v.z, ls.z));
 		}
-
-		public Vector3 TransformDirection(Vector3 d) => rotation * d;
 
 		static float Div(float a, float b) => b == 0f ? 0f : a / b;
 
 		public Vector3 position
 		{
-			get => parentTr == null ? localPos : parentTr.TransformPoint(localPos);
+			get { Clean(); return new Vector3(m03, m13, m23); }
 			set => localPos = parentTr == null ? value : parentTr.InverseTransformPoint(value);
 		}
 
 		public Quaternion rotation
 		{
-			get => parentTr == null ? localRot : parentTr.rotation * localRot;
+			get { Clean(); return wr; }
 			set => localRot = parentTr == null ? value : Quaternion.Inverse(parentTr.rotation) * value;
 		}
 
@@ -58,12 +113,7 @@ namespace UnityEngine
 
 		public Vector3 lossyScale
 		{
-			get
-			{
-				Vector3 s = localScl;
-				for (var t = parentTr; t != null; t = t.parentTr) s = Vector3.Scale(t.localScl, s);
-				return s;
-			}
+			get { Clean(); return wscale; }
 		}
 
 		public Vector3 forward => rotation * Vector3.forward;
@@ -77,7 +127,7 @@ namespace UnityEngine
 		public void Rotate(float xAngle, float yAngle, float zAngle, Space relativeTo)
 		{
 			var q = Quaternion.Euler(xAngle, yAngle, zAngle);
-			if (relativeTo == Space.Self) localRot = localRot * q;
+			if (relativeTo == Space.Self) localRot = lr * q;
 			else rotation = q * rotation;
 		}
 
@@ -100,6 +150,7 @@ namespace UnityEngine
 			parentTr?.children.Remove(this);
 			parentTr = p;
 			p?.children.Add(this);
+			MarkDirty();
 			if (worldPositionStays)
 			{
 				position = wp;
@@ -130,7 +181,6 @@ namespace UnityEngine
 			list.Insert(index, this);
 		}
 
-		public void SetAsLastSibling() => SetSiblingIndex(int.MaxValue);
 		public void SetAsFirstSibling() => SetSiblingIndex(0);
 
 		// Direct children by name (inactive too); a '/' path descends level by level.
@@ -149,12 +199,6 @@ namespace UnityEngine
 			return cur;
 		}
 
-		public bool IsChildOf(Transform p)
-		{
-			for (var t = this; t != null; t = t.parentTr) if (t == p) return true;
-			return false;
-		}
-
 		public IEnumerator GetEnumerator() => new List<Transform>(children).GetEnumerator();
 	}
 
@@ -169,7 +213,7 @@ namespace UnityEngine
 
 		internal RectTransform() { }
 
-		public Vector2 anchoredPosition { get => new Vector2(localPos.x, localPos.y); set => localPos = new Vector3(value.x, value.y, localPos.z); }
+		public Vector2 anchoredPosition { get => new Vector2(localPosition.x, localPosition.y); set => localPosition = new Vector3(value.x, value.y, localPosition.z); }
 		public Vector2 anchorMin { get => anchorMinValue; set => anchorMinValue = value; }
 		public Vector2 anchorMax { get => anchorMaxValue; set => anchorMaxValue = value; }
 		public Vector2 sizeDelta { get => sizeDelta_; set => sizeDelta_ = value; }

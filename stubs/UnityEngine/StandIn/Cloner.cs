@@ -81,6 +81,7 @@ namespace UnityEngine.StandIn
 				var cc = CloneTree(child.go, map);
 				cc.tr.parentTr = go.tr;
 				go.tr.children.Add(cc.tr);
+				cc.tr.MarkDirty();
 			}
 			return go;
 		}
@@ -117,7 +118,7 @@ namespace UnityEngine.StandIn
 		}
 
 		static bool IsSerializableClass(Type t) =>
-			t.IsClass && !t.IsAbstract && t.IsDefined(typeof(SerializableAttribute), false) && !typeof(Delegate).IsAssignableFrom(t)
+			t.IsClass && !t.IsAbstract && t.Assembly != typeof(object).Assembly && t.IsDefined(typeof(SerializableAttribute), false) && !typeof(Delegate).IsAssignableFrom(t)
 			&& !t.IsGenericType && t.GetConstructor(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic, null, Type.EmptyTypes, null) != null;
 
 		// Copies a field value as Unity's serializer would; false when Unity would not serialize the type.

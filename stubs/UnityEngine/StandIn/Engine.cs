@@ -51,6 +51,10 @@ namespace UnityEngine.StandIn
 
 		public static void Reset()
 		{
+			// as on quitting: every object gets OnDisable/OnDestroy, then whatever those made goes too
+			suspended = 0;
+			foreach (var go in sceneObjects.ToArray())
+				if (!go.isDestroyed && go.tr.parentTr == null) DestroyNow(go);
 			foreach (var go in sceneObjects.ToArray()) MarkDestroyedSilently(go);
 			sceneObjects.Clear();
 			behaviours.Clear();
@@ -66,6 +70,7 @@ namespace UnityEngine.StandIn
 			suspended = 0;
 			inFrame = false;
 			inFixedUpdate = false;
+			bufferDepth = 0;
 			Resources.ClearCache();
 			PlayerPrefs.DeleteAll();
 			InputDriver.Clear();
@@ -102,7 +107,8 @@ namespace UnityEngine.StandIn
 			foreach (var c in go.components.ToArray())
 			{
 				if (!(c is MonoBehaviour mb) || mb.isDestroyed) continue;
-				var m = MessageTable.FindMethod(mb.GetType(), method, arg != null ? 1 : 0);
+				var m = arg != null ? MessageTable.FindMethod(mb.GetType(), method, 1)
+					: MessageTable.FindMethod(mb.GetType(), method, 0) ?? MessageTable.FindMethod(mb.GetType(), method, 1);
 				if (m == null) continue;
 				Call(mb, m, m.GetParameters().Length == 1 ? new[] { arg } : null);
 			}
@@ -115,21 +121,12 @@ namespace UnityEngine.StandIn
 
 		// ---------------------------------------------------------------- player loop
 
-		static MonoBehaviour[] buffer = new MonoBehaviour[64];
+		// snapshot buffers, one per nesting level (a message may run another loop, e.g. by loading a scene)
+		static readonly List<MonoBehaviour[]> buffers = new List<MonoBehaviour[]>();
+		static int bufferDepth;
 
-		static int Snapshot()
-		{
-			int n = behaviours.Count;
-			if (buffer.Length < n) buffer = new MonoBehaviour[n * 2];
-			behaviours.CopyTo(buffer);
-			return n;
-		}
-
-		public static long[] prof = new long[8];
-		static System.Diagnostics.Stopwatch psw = System.Diagnostics.Stopwatch.StartNew();
-		static void Mark(int i) { prof[i] += psw.ElapsedTicks; psw.Restart(); }
 		static void Frame()
-		{ psw.Restart();
+		{
 			inFrame = true;
 			try
 			{
@@ -148,21 +145,21 @@ namespace UnityEngine.StandIn
 						inFixedUpdate = true;
 						try
 						{
-							CallAll(MessageKind.FixedUpdate); Mark(6);
-							Physics.Simulate(Time.fixedDeltaTime); Mark(7);
+							CallAll(MessageKind.FixedUpdate);
+							Physics.Simulate(Time.fixedDeltaTime);
 						}
 						finally { inFixedUpdate = false; }
 					}
 				}
-				RunStarts(); Mark(0);
-				CallAll(MessageKind.Update); Mark(1);
-				Animator.UpdateAll(Time.deltaTime); Mark(2);
+				RunStarts();
+				CallAll(MessageKind.Update);
+				Animator.UpdateAll(Time.deltaTime);
 				RunRoutines(false);
 				RunInvokes();
-				Mark(3); CallAll(MessageKind.LateUpdate); Mark(4);
+				CallAll(MessageKind.LateUpdate);
 				RunRoutines(true);
 				ProcessDestroys();
-				ProcessLoads(); Mark(5);
+				ProcessLoads();
 			}
 			finally { inFrame = false; }
 		}
@@ -195,18 +192,27 @@ namespace UnityEngine.StandIn
 
 		static void CallAll(MessageKind kind)
 		{
-			int n = Snapshot();
-			var arr = buffer;
-			buffer = new MonoBehaviour[arr.Length];  // re-entrancy safe
-			for (int i = 0; i < n; i++)
+			int n = behaviours.Count;
+			if (bufferDepth == buffers.Count) buffers.Add(new MonoBehaviour[Math.Max(64, n * 2)]);
+			var arr = buffers[bufferDepth];
+			if (arr.Length < n) buffers[bufferDepth] = arr = new MonoBehaviour[n * 2];
+			behaviours.CopyTo(arr);
+			bufferDepth++;
+			try
 			{
-				var mb = arr[i];
-				if (mb.isDestroyed || !mb.started || !mb.enabledState) continue;
-				var m = mb.messages.Get(kind);
-				if (m != null) Call(mb, m, null);
+				for (int i = 0; i < n; i++)
+				{
+					var mb = arr[i];
+					if (mb.isDestroyed || !mb.started || !mb.enabledState) continue;
+					var m = mb.messages.Get(kind);
+					if (m != null) Call(mb, m, null);
+				}
 			}
-			Array.Clear(arr, 0, n);
-			buffer = arr;
+			finally
+			{
+				bufferDepth--;
+				Array.Clear(arr, 0, n);
+			}
 		}
 
 		internal static void Call(MonoBehaviour mb, MethodInfo m, object[] args)
@@ -253,7 +259,7 @@ namespace UnityEngine.StandIn
 				int idx = old.parentTr.children.IndexOf(old);
 				old.parentTr.children[idx] = rt;
 			}
-			foreach (var c in old.children) { c.parentTr = rt; rt.children.Add(c); }
+			foreach (var c in old.children) { c.parentTr = rt; rt.children.Add(c); c.MarkDirty(); }
 			old.children.Clear();
 			old.isDestroyed = true;
 			go.components[go.components.IndexOf(old)] = rt;
@@ -398,6 +404,7 @@ namespace UnityEngine.StandIn
 			if (go.isDestroyed) return;
 			go.tr.parentTr?.children.Remove(go.tr);
 			go.tr.parentTr = null;
+			go.tr.MarkDirty();
 			MarkDestroyedSilently(go);
 		}
 
