@@ -65,7 +65,7 @@ public static class GameScene
 		PlayerProfile profile = GameEngineSingleton<PlayerProfile>.Instance;
 		foreach (DunkDefinition dunk in profile.dunkDefinitions)
 		{
-			string clip = dunk.animationClip != null ? dunk.animationClip.name : "Dunk" + dunk.dunkNo;
+			string clip = dunk.animationClip.name;
 			stick.State(clip, 1.3f).MapInteger("Dunk", dunk.dunkNo, clip).Event(clip, 0.2f, "DunkBallBothHandsEvent");
 		}
 		AnimatorStates.Of("RewardBubble").Default(0, "Show").State("Show", 3.0f)
@@ -97,8 +97,8 @@ public static class GameScene
 		stick.ball = ball;
 		stick.visualParts = Obj("VisualParts", go.transform).transform;
 		stick.shadow1 = Obj("Shadow", stick.visualParts).transform;
-		stick.control = Sprite("Control", stick.visualParts).transform;
-		stick.arrow = Sprite("Arrow", stick.visualParts).transform;
+		stick.control = SpriteObject("Control", stick.visualParts).transform;
+		stick.arrow = SpriteObject("Arrow", stick.visualParts).transform;
 		stick.shotMeterBack = Obj("ShotMeterBack", go.transform).transform;
 		stick.shotMeterBar = Obj("ShotMeterBar", go.transform).transform;
 		stick.bodyCollider = Obj("BodyCollider", go.transform).transform;
@@ -158,7 +158,7 @@ public static class GameScene
 		{
 			GameObject court = Obj(no == 1 ? "Court" : "Graveyard", locations.transform);
 			court.transform.rotation = Quaternion.Euler(90, 0, 0);
-			court.AddComponent<SpriteRenderer>().sprite = UnityEngine.Sprite.Create(texture, new Rect(0, 0, 2800, 1500), new Vector2(0.5f, 0.5f));
+			court.AddComponent<SpriteRenderer>().sprite = Sprite.Create(texture, new Rect(0, 0, 2800, 1500), new Vector2(0.5f, 0.5f));
 			Location location = court.AddComponent<Location>();
 			location.no = no;
 			location.FieldObjects = Obj(court.name + "Objects", locations.transform);
@@ -196,25 +196,25 @@ public static class GameScene
 
 	static void BuildCameras(Game game)
 	{
-		game.mainCamera = Camera("Main Camera", new Vector3(0, 10, -17), 30);
+		game.mainCamera = NewCamera("Main Camera", new Vector3(0, 10, -17), 30);
 		CameraMove move = game.mainCamera.gameObject.AddComponent<CameraMove>();
 		move.basePos = new Vector3(0, 10, -17);
 		move.maxLeft = Marker("MaxLeft", new Vector3(-Game.MAXX, 0, 0));
 		move.maxRight = Marker("MaxRight", new Vector3(Game.MAXX, 0, 0));
 		move.maxBottom = Marker("MaxBottom", new Vector3(0, 0, -Game.MAXZ - 4));
 		move.maxTop = Marker("MaxTop", new Vector3(0, 0, Game.MAXZ + 2));
-		game.cameraChearleader = Camera("CameraChearleader", new Vector3(0, 3, -6), 10);
-		game.cameraChearleader2 = Camera("CameraChearleader2", new Vector3(4, 3, -6), 10);
-		game.cameraKickoff = Camera("CameraKickoff", new Vector3(0, 8, -12), 30);
-		game.cameraGoal1 = Camera("CameraGoal1", new Vector3(-8, 5, -6), 20);
-		game.cameraGoal2 = Camera("CameraGoal2", new Vector3(8, 5, -6), 20);
+		game.cameraChearleader = NewCamera("CameraChearleader", new Vector3(0, 3, -6), 10);
+		game.cameraChearleader2 = NewCamera("CameraChearleader2", new Vector3(4, 3, -6), 10);
+		game.cameraKickoff = NewCamera("CameraKickoff", new Vector3(0, 8, -12), 30);
+		game.cameraGoal1 = NewCamera("CameraGoal1", new Vector3(-8, 5, -6), 20);
+		game.cameraGoal2 = NewCamera("CameraGoal2", new Vector3(8, 5, -6), 20);
 		foreach (Camera camera in new[] { game.cameraChearleader, game.cameraChearleader2, game.cameraKickoff, game.cameraGoal1, game.cameraGoal2 })
 		{
 			camera.enabled = false;
 		}
 	}
 
-	static Camera Camera(string name, Vector3 position, float pitch)
+	static Camera NewCamera(string name, Vector3 position, float pitch)
 	{
 		GameObject go = Obj(name, null, position);
 		go.transform.rotation = Quaternion.Euler(pitch, 0, 0);
@@ -276,12 +276,14 @@ public static class GameScene
 		MenuPause pause = Menu<MenuPause>("MenuPause", manager);
 		pause.labelTeam1 = Label("Team1", pause.transform);
 		pause.labelTeam2 = Label("Team2", pause.transform);
-		pause.labelStatsTeam1 = new Text[12];
-		pause.labelStatsTeam2 = new Text[12];
-		for (int row = 0; row < 12; row++)
+		string[] rows = { "得分", "投篮命中", "三分球", "扣篮", "投篮", "传球", "成功传球", "抢断", "犯规", "篮板", "盖帽", "控球率" };
+		pause.labelStatsTeam1 = new Text[rows.Length];
+		pause.labelStatsTeam2 = new Text[rows.Length];
+		for (int row = 0; row < rows.Length; row++)
 		{
-			pause.labelStatsTeam1[row] = Label("Stat1." + row, pause.transform);
-			pause.labelStatsTeam2[row] = Label("Stat2." + row, pause.transform);
+			Label("Stat" + row, pause.transform).text = rows[row];
+			pause.labelStatsTeam1[row] = Label("Stat" + row + ".1", pause.transform);
+			pause.labelStatsTeam2[row] = Label("Stat" + row + ".2", pause.transform);
 		}
 		hud.menuPause = pause;
 		hud.menuRecord = Menu<MenuRecord>("MenuRecord", manager);
@@ -312,7 +314,7 @@ public static class GameScene
 		return Obj(name, parent).AddComponent<Text>();
 	}
 
-	static GameObject Sprite(string name, Transform parent)
+	static GameObject SpriteObject(string name, Transform parent)
 	{
 		GameObject go = Obj(name, parent);
 		go.AddComponent<SpriteRenderer>();

@@ -63,7 +63,7 @@ public static class Host
 		int end = game.end;
 		for (int frame = 0; frame < 60 * 60 * 60 && game.endMatch < 3; frame++) {
 			Engine.RunFrames(1);
-			if (game.end == 2 && end != 2 && game.endMatch == 0) {
+			if (game.end >= 2 && end < 2 && game.endMatch == 0) {
 				Console.WriteLine(GameScreen(game));
 			}
 			end = game.end;

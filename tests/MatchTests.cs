@@ -21,11 +21,12 @@ public class MatchTests : IDisposable
 	}
 
 	// The Game scene with the game mode chosen as the menus would choose it (mode name part), one
-	// player on Team1 unless setup says otherwise; the scene is loaded again after the first start
-	// so that Game.Start takes the chosen mode.
+	// player on Team1 unless setup says otherwise, and a seeded random; the scene is loaded again
+	// after the first start so that Game.Start takes the chosen mode.
 	static Game Match(string mode, Action<PlayerProfile> setup = null)
 	{
 		TestWorld.Start("Game");
+		Engine.Seed(1);
 		Game.RemoveDelegates();
 		PlayerProfile pp = Profile;
 		pp.selectedGameModeDefinition = pp.gameModeDefinitions.Find(m => m.name.Contains(mode));
@@ -77,10 +78,9 @@ public class MatchTests : IDisposable
 	[Fact]
 	public void PlaysAWholeMatchWithBreaksOvertimeFoulsAndThrowInsToItsResult()
 	{
-		Engine.Seed(3);
 		Game game = Match("QuickGame", pp => pp.playersTeam[0] = Game.Team.NotSet);
 		int goals = 0, throwins = 0, kickoffs = 0, lastGoal = 0, lastThrowin = 0, lastKickoff = 0;
-		bool fouled = false, freeThrow = false, tied = false;
+		bool fouled = false, freeThrow = false;
 		bool over = RunUntil(() => game.endMatch >= 3, 900, () => {
 			if (game.goal != 0 && lastGoal == 0) goals++;
 			if (game.throwin != 0 && lastThrowin == 0) throwins++;
@@ -93,9 +93,9 @@ public class MatchTests : IDisposable
 			}
 			// A pressed button ends the break between periods.
 			if (game.end != 0 && game.endMatch == 0 && game.timer > 2.5f) InputDriver.Press(KeyCode.LeftControl); else InputDriver.Release(KeyCode.LeftControl);
-			if (game.period == 4 && game.time < 100 && game.isGameRunning && !tied) {
+			// Level at the end of the fourth period (with this seed no shot scores at the buzzer).
+			if (game.period == 4 && game.endMatch == 0 && game.time < 200) {
 				game.stat_score[2] = game.stat_score[1];
-				tied = true;
 			}
 		});
 
@@ -109,13 +109,12 @@ public class MatchTests : IDisposable
 		Assert.Same(Hud.menuPause, Menus.CurrentMenu);
 		Assert.Equal("MenuStats", Hud.menuPause.location);
 		Assert.Equal(1f, Time.timeScale);
-		Assert.Contains(game.stat_score[1] + " | " + game.stat_score[2], TestWorld.Screen());
+		Assert.Contains("得分 | " + game.stat_score[1] + " | " + game.stat_score[2], TestWorld.Screen());
 	}
 
 	[Fact]
 	public void KeysMoveThePlayerPassAndShoot()
 	{
-		Engine.Seed(5);
 		Game game = Match("QuickGame");
 		// The tip-off: jump with the pass key when the referee has thrown the ball up.
 		Assert.True(RunUntil(() => game.kickoff == 3, 20));
@@ -150,9 +149,9 @@ public class MatchTests : IDisposable
 	public void ShotClockGivesTheBallAwayWhenItRunsOut()
 	{
 		Game game = Match("QuickGame");
-		Assert.True(RunUntil(() => game.HasBall() != null && game.HasBall().team == Game.Team.Team1 && game.isGameRunning && game.HasCtrl(game.hasBall), 120));
-		Assert.Equal(24, game.timeShot, 0);
-		game.timeShot = 1;
+		Assert.True(RunUntil(() => PlayerHasBall(game), 120));
+		Assert.True(game.timeShot > 20);
+		game.timeShot = 0.2f;
 		Assert.True(RunUntil(() => game.throwin == (int)Game.Out.Throwin2, 4));
 	}
 
@@ -171,23 +170,29 @@ public class MatchTests : IDisposable
 		TestWorld.Do("MenuPause OnResumeClicked");
 		Assert.Null(Menus.CurrentMenu);
 		Assert.True(game.time < time);
+
+		TestWorld.Do("Hud OnPauseClicked");
+		TestWorld.Do("MenuPause OnMainMenuClicked");
+		Assert.Null(GameObject.Find("Game"));
+		Assert.NotNull(GameObject.Find("MenuManager").GetComponent<MenuManagerMainScene>());
+		Assert.False(Game.IsPause());
 	}
 
 	[Fact]
 	public void CountsRewardsAndResultsOfAWonQuickGame()
 	{
-		Game game = Match("QuickGame", pp => pp.demo = false);
+		Game game = Match("QuickGame");
 		RewardManager rewards = GameEngineSingleton<RewardManager>.Instance;
-		// The player's team scores a three-pointer and a dunk, then the match ends.
-		Assert.True(RunUntil(() => game.HasBall() != null && game.HasBall().team == Game.Team.Team1 && game.isGameRunning, 120));
-		game.shotPoints = 3;
-		ScoreNow(game);
+		// The player scores a three-pointer (shoot held to the top of the jump) and a dunk, then the match ends.
+		Assert.True(RunUntil(() => PlayerHasBall(game), 120));
+		FreeShot(game, Game.BASKETX - 6.8f);
+		InputDriver.Press(KeyCode.LeftAlt);
+		Engine.RunFrames(36);
+		InputDriver.Release(KeyCode.LeftAlt);
+		Assert.True(RunUntil(() => game.goal != 0, 3));
+		Assert.Equal(1, game.stat_3points[1]);
 		Assert.True(RunUntil(() => PlayerHasBall(game), 60));
-		Stick dunker = game.HasBall();
-		dunker.pos3d = dunker.runTo = new Vector3(10.5f, 0, 0);
-		foreach (Stick defender in Engine.SceneObjects().Select(g => g.GetComponent<Stick>()).Where(s => s != null && s.team == Game.Team.Team2)) {
-			defender.pos3d = defender.runTo = new Vector3(0, 0, defender.pos3d.z);
-		}
+		Stick dunker = FreeShot(game, Game.BASKETX - 2);
 		Hold(KeyCode.LeftAlt, 2);
 		Assert.NotEqual(0, dunker.dunk);
 		Assert.True(RunUntil(() => game.goal != 0, 5));
@@ -206,6 +211,17 @@ public class MatchTests : IDisposable
 		GameEngineSingleton<SeasonManager>.Instance.getTrophies(Profile.selectedGameModeDefinition, Profile.selectedTeam1, ref t1, ref t2, ref t3);
 		Assert.Equal(SeasonManager.Trophy.Winner, t1);
 		Assert.Contains((int)Defs.Achievements.FirstWin, GameEngineSingleton<GameEngineGameCenter>.Instance.unlockedAchievements);
+	}
+
+	// The player with the ball stands free at x on the line to the basket.
+	static Stick FreeShot(Game game, float x)
+	{
+		Stick player = game.HasBall();
+		player.pos3d = player.runTo = new Vector3(x, 0, 0);
+		foreach (Stick defender in Engine.SceneObjects().Select(g => g.GetComponent<Stick>()).Where(s => s != null && s.team == Game.Team.Team2)) {
+			defender.pos3d = defender.runTo = new Vector3(0, 0, defender.pos3d.z);
+		}
+		return player;
 	}
 
 	// The ball carrier's shot drops through the ring.

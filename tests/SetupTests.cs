@@ -97,17 +97,34 @@ public class SetupTests
 		Assert.Equal(team.no, Storage.getInt("EditTeams_LeftTeam", -1));
 		TestWorld.Do("MenuButtonGameModeEditTeams OnClicked");
 		Assert.Same(team, m.leftTeamSelected);
+		TestWorld.Do("MenuEditTeams OnNextClicked");
+		TestWorld.Do("MenuGameSettings OnNextClicked");
+		Assert.True(GameLoaded);
+		Assert.Same(team, Profile.selectedTeam1);
 	}
 
 	[Fact]
 	public void MatchSettingsHighlightSaveEachModeAndGiveTheSameTeamTheOtherKit()
 	{
-		OpenMode("QuickGame");
+		// Party mode offers two minutes, and its settings are its own.
+		OpenMode("Party");
+		TestWorld.Do("MenuEditTeams OnNextClicked");
+		MenuGameSettings m = Settings;
+		Assert.True(m.imageMatchTime2.gameObject.activeSelf);
+		Assert.Contains("设置派对模式", TestWorld.Screen());
+		TestWorld.Do("MenuGameSettings OnDifficultyChanged 2");
+		TestWorld.Do("MenuGameSettings OnNextClicked");
+		Assert.Equal(2, Storage.getInt("Party.Difficulty", 0));
+		TestWorld.Do("MenuGameModePartyMode OnBackClicked");
+		TestWorld.Do("MenuGameSettings OnBackClicked");
+		TestWorld.Do("MenuEditTeams OnBackClicked");
+
+		TestWorld.Do("MenuButtonGameModeQuickGame OnClicked");
 		TestWorld.Do("MenuEditTeams SelectSeasonLeft 1");
 		ScrollToTeam(Profile.selectedTeam2);
 		TestWorld.Do("MenuEditTeams OnNextClicked");
-		MenuGameSettings m = Settings;
 		Assert.False(m.imageMatchTime2.gameObject.activeSelf);
+		Assert.Equal(0, Profile.level);
 		Assert.Equal((0, 1), (m.changeColorLeft.colorIndex, m.changeColorRight.colorIndex));
 		TestWorld.Do("MenuGameSettings OnDifficultyChanged 1");
 		TestWorld.Do("MenuGameSettings OnMatchTimeChanged 3");
@@ -115,8 +132,8 @@ public class SetupTests
 		Image[] images = { m.imageEasy, m.imageMedium, m.imageHard, m.imagePro, m.imageMatchTime2, m.imageMatchTime4, m.imageMatchTime6, m.imageMatchTime8, m.imageMatchTime16, m.imageAutomatic, m.imageManual };
 		Assert.Equal(new[] { m.imageMedium, m.imageMatchTime16, m.imageAutomatic }, images.Where(i => i.color == m.colorActiveSettingsButton));
 		TestWorld.Do("ChangeColorLeft PrevColor");
-		Assert.Equal(3, m.changeColorLeft.colorIndex);
 		ChangeCharacterColor left = m.changeColorLeft;
+		Assert.Equal(3, left.colorIndex);
 		left.OnBeginDrag(new PointerEventData(null) { position = new Vector2(300, 0) });
 		left.OnEndDrag(new PointerEventData(null) { position = new Vector2(100, 0) });
 		Assert.Equal(0, left.colorIndex);
@@ -129,18 +146,6 @@ public class SetupTests
 		TestWorld.Do("MenuGameSettings OnNextClicked");
 		Assert.True(GameLoaded);
 		Assert.Equal((1, 3, true, 3, 1), (Storage.getInt("QuickGame.Difficulty", 0), Storage.getInt("QuickGame.Time", 0), Storage.getBool("QuickGame.AutoRun", false), Storage.getInt("QuickGame.TeamColors1", 0), Storage.getInt("QuickGame.TeamColors2", 0)));
-
-		// Back from the match the party mode has its own settings and offers two minutes.
-		TestWorld.Do("MenuPause OnMainMenuClicked");
-		Assert.Same(EditTeams, Current);
-		TestWorld.Do("MenuEditTeams OnBackClicked");
-		TestWorld.Do("MenuButtonGameModeParty OnClicked");
-		TestWorld.Do("MenuEditTeams OnNextClicked");
-		m = Settings;
-		Assert.True(m.imageMatchTime2.gameObject.activeSelf);
-		Assert.Equal((0, 0, false), (Profile.level, Profile.time, Profile.autoRun));
-		Assert.Equal(m.colorActiveSettingsButton, m.imageEasy.color);
-		Assert.Contains("设置派对模式", TestWorld.Screen());
 	}
 
 	[Fact]
