@@ -8,7 +8,7 @@ using UnityEngine.UI;
 // references and button handlers, the header, the row and dialog templates (under the inactive "Templates"), the
 // cross-promotion canvases that AndroidInteraction finds by name, and blank placeholders for the rest. One method
 // per menu; menus start hidden and the manager shows MenuMain.
-public static class LoadingScene
+public static partial class LoadingScene
 {
 	public static Transform canvas, templates;
 	public static MenuManagerMainScene manager;
@@ -51,6 +51,7 @@ public static class LoadingScene
 		BuildGameSettings();
 		BuildSelectSide();
 		BuildSeason();
+		BuildSetup();
 		BuildAndroid();
 		Engine.FillPlaceholders(canvas.gameObject);
 		Engine.FillPlaceholders(templates.gameObject);

@@ -11,9 +11,7 @@ public class EngineLayerTests
 	// The world is reset as when the game is started again; the storage folder stays.
 	static void Restart()
 	{
-		string path = Engine.PersistentDataPath;
-		Engine.Reset();
-		Engine.PersistentDataPath = path;
+		TestWorld.Reset(Engine.PersistentDataPath);
 		Engine.LoadScene("Loading");
 		Engine.RunFrames(2);
 	}
@@ -231,7 +229,7 @@ public class EngineLayerTests
 		Assert.Equal(5, copy.getInt("Counter", 0));
 
 		// The app config game data is read through key paths once loaded.
-		Engine.Reset();
+		TestWorld.Reset(Engine.PersistentDataPath);
 		int loaded = 0;
 		Action onLoaded = () => loaded++;
 		GameEngineAppConfig.appConfigDownloadedEvent += onLoaded;

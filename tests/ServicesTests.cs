@@ -9,14 +9,9 @@ using Xunit;
 public class ServicesTests
 {
 	// A fresh world with its own empty storage folder; the singletons load again on first use.
-	// A match left by an earlier test is taken off the static events first, as leaving it through
-	// the pause menu would.
 	static void FreshWorld()
 	{
-		GameObject game = GameObject.Find("Game");
-		if (game != null) game.GetComponent<Game>().RemoveDelegates();
-		Engine.Reset();
-		Engine.PersistentDataPath = Path.Combine(Path.GetTempPath(), "game-tests", Guid.NewGuid().ToString("N"));
+		TestWorld.Reset();
 	}
 
 	static RewardManager Rewards()
@@ -196,8 +191,7 @@ public class ServicesTests
 		Assert.True(GameEngineSingleton<GameEngineAudio>.Instance.audioSourceBackground.mute);
 		Assert.Equal(0f, AudioListener.volume);
 
-		Engine.Reset();
-		Engine.PersistentDataPath = storage;
+		TestWorld.Reset(storage);
 		GameEngineAudio audio = GameEngineSingleton<GameEngineAudio>.Instance;
 		Assert.True(audio.muteAllAudio);
 		Assert.True(audio.audioSourceBackground.mute);

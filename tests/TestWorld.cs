@@ -1,19 +1,29 @@
 using System;
 using System.IO;
+using System.Reflection;
 using UnityEngine.StandIn;
 
 // Starts a scene as the host does, in a fresh world with its own storage folder.
 public static class TestWorld
 {
+	// A new world, as a new start of the game would have it: no objects, the given storage folder (else a fresh
+	// one), and no handler left on the game's static events by objects of an earlier test.
+	public static void Reset(string storageFolder = null)
+	{
+		Engine.Reset();
+		Engine.PersistentDataPath = storageFolder ?? Path.Combine(Path.GetTempPath(), "game-tests", Guid.NewGuid().ToString("N"));
+		foreach (Type type in typeof(Game).Assembly.GetTypes()) {
+			foreach (FieldInfo field in type.GetFields(BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic)) {
+				if (typeof(Delegate).IsAssignableFrom(field.FieldType) && !field.IsInitOnly && !type.ContainsGenericParameters) {
+					field.SetValue(null, null);
+				}
+			}
+		}
+	}
+
 	public static void Start(string scene)
 	{
-		// A match left without its pause menu still has the game's handlers on the static events.
-		UnityEngine.GameObject game = UnityEngine.GameObject.Find("Game");
-		if (game != null && game.GetComponent<Game>() != null) {
-			game.GetComponent<Game>().RemoveDelegates();
-		}
-		Engine.Reset();
-		Engine.PersistentDataPath = Path.Combine(Path.GetTempPath(), "game-tests", Guid.NewGuid().ToString("N"));
+		Reset();
 		Scenes.RegisterAll();
 		Engine.LoadScene(scene);
 		Engine.RunFrames(2);
