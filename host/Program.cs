@@ -72,10 +72,17 @@ public static class Host
 		Console.WriteLine(game.endMatch >= 3 ? "Final: " + Score(game) + ", " + (game.won == Game.Team.NotSet ? "draw" : game.won + " wins") : "The match did not end.");
 	}
 
-	// Runs one command line: "<object name> <public method> [argument]", "wait <seconds>" or "key <KeyCode>".
+	// Runs one command line: "<object name> <public method> [argument]", "wait <seconds>", "key <KeyCode>" or
+	// "joysticks <name>,<name>..." (the connected controllers).
 	public static void Execute(string line)
 	{
-		string[] parts = line.Trim().Split(new[] { ' ' }, 3, StringSplitOptions.RemoveEmptyEntries);
+		string[] parts = line.Trim().Split(new[] { ' ' }, 2, StringSplitOptions.RemoveEmptyEntries);
+		if (parts[0] == "joysticks") {
+			InputDriver.SetJoysticks(parts.Length > 1 ? parts[1].Split(',') : new string[0]);
+			Engine.RunFrames(2);
+			return;
+		}
+		parts = line.Trim().Split(new[] { ' ' }, 3, StringSplitOptions.RemoveEmptyEntries);
 		if (parts[0] == "wait") {
 			Engine.RunSeconds(float.Parse(parts[1], System.Globalization.CultureInfo.InvariantCulture));
 			return;

@@ -15,6 +15,9 @@ public class GameEngineAnimatedCharacterMeshUVColorizer : MonoBehaviour
 	static readonly Dictionary<int, Color> written = new Dictionary<int, Color>();
 	static readonly Dictionary<int, Color> applied = new Dictionary<int, Color>();
 
+	// The colour index each part of this character shows (0 until Colorize points it elsewhere).
+	readonly int[] partColorIndex = new int[partNames.Length];
+
 	public int GetPartIndex(string partName)
 	{
 		return System.Array.IndexOf(partNames, partName);
@@ -38,11 +41,16 @@ public class GameEngineAnimatedCharacterMeshUVColorizer : MonoBehaviour
 		{
 			applied[entry.Key] = entry.Value;
 		}
+		for (int partIndex = 0; partIndex < partNames.Length; partIndex++)
+		{
+			Colorize(partIndex, partColorIndex[partIndex]);
+		}
 	}
 
 	public void Colorize(int partIndex, int colorIndex)
 	{
 		Color color;
+		partColorIndex[partIndex] = colorIndex;
 		Renderer part = PartRenderer(partIndex);
 		if (part != null && applied.TryGetValue(Key(partIndex, colorIndex), out color))
 		{

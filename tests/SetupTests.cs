@@ -92,7 +92,7 @@ public class SetupTests
 		Assert.True(m.panelDetail.gameObject.activeSelf && !m.panelNoCam.gameObject.activeSelf);
 		TestWorld.Do("MenuEditTeams OnRevert");
 		Assert.Equal((name, shirt), (team.nameTeam, team.colShirt1));
-		Assert.Equal(shirt, Part(m.animatedCharacter, "Shirt"));
+		Assert.Equal((Color)(Color32)shirt, Part(m.animatedCharacter, "Shirt")); // the preview takes the colour as Color32
 		TestWorld.Do("MenuEditTeams OnBackClicked");
 		Assert.Equal(team.no, Storage.getInt("EditTeams_LeftTeam", -1));
 		TestWorld.Do("MenuButtonGameModeEditTeams OnClicked");
