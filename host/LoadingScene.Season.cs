@@ -83,7 +83,7 @@ public static partial class LoadingScene
 	static GameEngineSnapScrollView SeasonPager(string name, Transform parent)
 	{
 		GameEngineSnapScrollView pager = Add<GameEngineSnapScrollView>(name, parent);
-		pager.content = Obj("Content", pager.transform).transform;
+		pager.content = Obj("Pages", pager.transform).transform;
 		return pager;
 	}
 }

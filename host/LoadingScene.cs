@@ -274,6 +274,7 @@ public static partial class LoadingScene
 		m.prefabRoundTableEntry = Template<PanelRoundTableEntry>();
 		m.buttonNext = Btn("ButtonNext", m.transform, "Next", m.OnNextClicked);
 		Btn("ButtonBack", m.transform, "Back", m.OnBackClicked);
+		BuildSeasonPanels();
 	}
 
 	// The "Canvsa" canvas and the cross-promotion view (AndroidInteraction finds "Canvas", "Image", "Content" with

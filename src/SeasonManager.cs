@@ -690,6 +690,7 @@ public class SeasonManager : GameEngineSingleton<SeasonManager> {
 	public void submitScoreAndAchievement(TeamDefinition team1, TeamDefinition team2, int scoreDiff, int level) {
 		int score = Storage.getInt("WorldRankingScore", 0) + Math.Max(1, scoreDiff) * (level + 1);
 		Storage.setInt("WorldRankingScore", score);
+		GameEngineSingleton<GameEngineGameCenter>.Instance.ReportScore(Defs.Leaderboard.WorldRanking, score);
 		GameEngineSingleton<GameEngineGameCenter>.Instance.UnlockAchievement((int)Defs.Achievements.FirstWin);
 	}
 }

@@ -211,6 +211,7 @@ public class MatchTests : IDisposable
 		GameEngineSingleton<SeasonManager>.Instance.getTrophies(Profile.selectedGameModeDefinition, Profile.selectedTeam1, ref t1, ref t2, ref t3);
 		Assert.Equal(SeasonManager.Trophy.Winner, t1);
 		Assert.Contains((int)Defs.Achievements.FirstWin, GameEngineSingleton<GameEngineGameCenter>.Instance.unlockedAchievements);
+		Assert.Single(GameEngineSingleton<GameEngineGameCenter>.Instance.reportedScores, s => s.StartsWith("WorldRanking "));
 	}
 
 	// The player with the ball stands free at x on the line to the basket.
