@@ -236,7 +236,6 @@ public static partial class LoadingScene
 		m.cameraCharacterPreview = PreviewCamera("CameraCharacterPreview", m.transform);
 		m.renderedLogoTexture = m.cameraCharacterPreview.targetTexture;
 		m.photoRecorder = Add<PhotoRecorder>("PhotoRecorder", m.transform);
-		m.photoRecorder.webCameTexture = new WebCamTexture(256, 256);
 		m.prefabPanelSeasonNode = Template<PanelSeasonSmallPreviewNode>();
 		m.prefabPanelSeasonNode.gameObject.AddComponent<Button>();
 		m.prefabPanelEditTeamNode = Template<PanelEditTeamNode>();

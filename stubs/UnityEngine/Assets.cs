@@ -79,6 +79,8 @@ namespace UnityEngine
 
 	public class RenderTexture : Texture
 	{
+		internal RenderTexture() { }
+
 		public RenderTexture(int width, int height, int depth, RenderTextureFormat format)
 		{
 			w = width; h = height; this.depth = depth; this.format = format;
@@ -96,6 +98,8 @@ namespace UnityEngine
 	// No camera on this machine: never plays.
 	public sealed class WebCamTexture : Texture
 	{
+		internal WebCamTexture() { }
+
 		public WebCamTexture(int requestedWidth, int requestedHeight) { this.requestedWidth = requestedWidth; this.requestedHeight = requestedHeight; }
 
 		public int requestedWidth { get; set; }

@@ -161,6 +161,11 @@ namespace UnityEngine.StandIn
 				result = list;
 				return true;
 			}
+			if (v is Events.UnityEvent unityEvent)
+			{
+				result = unityEvent.CopyFor(map);
+				return true;
+			}
 			if (IsSerializableClass(type))
 			{
 				if (depth > 7) { result = null; return true; }
