@@ -13,11 +13,15 @@ public static class Host
 {
 	public const int FramesPerCommand = 60;
 
+	// The two servers AndroidInteraction downloads from (the channel config and the recommended-games list in
+	// Dalbetra_push), which the replacement server stands in for.
+	public static readonly string[] DownloadUrls = { AndroidInteraction.url, "http://recommend.example/" };
+
 	public static int Main(string[] args)
 	{
 		string scene = args.Length > 0 ? args[0] : "Loading";
 		Scenes.RegisterAll();
-		ReplacementServer.StartAndMap(ReplacementServer.UrlsIn(typeof(AndroidInteraction)));
+		ReplacementServer.StartAndMap(Host.DownloadUrls);
 		Engine.LoadScene(scene);
 		Engine.RunFrames(2);
 		List<string> lines = new List<string>();
@@ -150,10 +154,18 @@ public static class Host
 			screen.AppendLine(GameScreen(game));
 		}
 		foreach (GameEngineMenu menu in Engine.SceneObjects().Where(g => g.activeInHierarchy).Select(g => g.GetComponent<GameEngineMenu>()).Where(m => m != null)) {
-			IEnumerable<string> texts = menu.GetComponentsInChildren<Text>(false).Where(t => t.enabled && !string.IsNullOrEmpty(t.text)).Select(t => t.text.Replace("\n", " "));
-			screen.AppendLine("[" + menu.name + "] " + string.Join(" | ", texts));
+			screen.AppendLine("[" + menu.name + "] " + Texts(menu.gameObject));
+		}
+		AndroidInteraction bridge = UnityEngine.Object.FindObjectOfType<AndroidInteraction>();
+		if (bridge != null && bridge.ButtonCanvas != null && bridge.ButtonCanvas.activeInHierarchy) {
+			screen.AppendLine("[Recommended games] " + Texts(bridge.ButtonCanvas));
 		}
 		return screen.ToString().TrimEnd();
+	}
+
+	static string Texts(GameObject root)
+	{
+		return string.Join(" | ", root.GetComponentsInChildren<Text>(false).Where(t => t.enabled && !string.IsNullOrEmpty(t.text)).Select(t => t.text.Replace("\n", " ")));
 	}
 
 	static string GameScreen(Game game)

@@ -22,7 +22,7 @@ public class AndroidTests : IDisposable
 	// and its icons are in.
 	void Start(int? games)
 	{
-		server = ReplacementServer.StartAndMap(ReplacementServer.UrlsIn(typeof(AndroidInteraction)));
+		server = ReplacementServer.StartAndMap(Host.DownloadUrls);
 		server.GameCount = games;
 		if (games == null)
 			server.Stop();

@@ -7,7 +7,6 @@ using System.Collections.Generic;
 using System.IO;
 using System.Net;
 using System.Net.Sockets;
-using System.Reflection;
 using System.Text;
 using System.Text.Json;
 using System.Threading;
@@ -40,38 +39,6 @@ namespace UnityEngine.StandIn
 		{
 			foreach (ReplacementServer server in running.ToArray())
 				server.Stop();
-		}
-
-		// The "http://host/..." string literals in the code of a type and its nested types
-		// (field initialisers and coroutines included), read from the IL.
-		public static string[] UrlsIn(Type type)
-		{
-			var urls = new List<string>();
-			const BindingFlags all = BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.Instance | BindingFlags.Static | BindingFlags.DeclaredOnly;
-			var types = new List<Type> { type };
-			types.AddRange(type.GetNestedTypes(BindingFlags.Public | BindingFlags.NonPublic));
-			foreach (Type t in types)
-			{
-				var methods = new List<MethodBase>(t.GetMethods(all));
-				methods.AddRange(t.GetConstructors(all));
-				foreach (MethodBase m in methods)
-				{
-					byte[] il = m.GetMethodBody()?.GetILAsByteArray();
-					if (il == null)
-						continue;
-					for (int i = 0; i + 4 < il.Length; i++)
-					{
-						if (il[i] != 0x72 || il[i + 4] != 0x70) // ldstr with a user-string token
-							continue;
-						string s;
-						try { s = m.Module.ResolveString(BitConverter.ToInt32(il, i + 1)); }
-						catch (ArgumentException) { continue; }
-						if (s.StartsWith("http://") && Uri.TryCreate(s, UriKind.Absolute, out Uri uri) && uri.Host != "" && !urls.Contains(s))
-							urls.Add(s);
-					}
-				}
-			}
-			return urls.ToArray();
 		}
 
 		public void Start()
