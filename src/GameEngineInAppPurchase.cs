@@ -24,9 +24,10 @@ public class GameEngineInAppPurchase : GameEngineSingleton<GameEngineInAppPurcha
 
 	List<string> purchasedProductIds = new List<string>();
 
+	// The build's in-app setting; the offers can be shown, but buying does nothing here.
 	public bool ShouldShowInApps()
 	{
-		return false;
+		return GameEngine.buildConfiguration.inAppSupported;
 	}
 
 	public void PurchaseProduct(int productIndex)
