@@ -8,14 +8,6 @@ using Xunit;
 
 public class EngineLayerTests
 {
-	// The world is reset as when the game is started again; the storage folder stays.
-	static void Restart()
-	{
-		TestWorld.Reset(Engine.PersistentDataPath);
-		Engine.LoadScene("Loading");
-		Engine.RunFrames(2);
-	}
-
 	static GameEngineStorage Storage()
 	{
 		return GameEngineSingleton<GameEngineStorage>.Instance;
@@ -39,7 +31,7 @@ public class EngineLayerTests
 		int played = Storage().lastSavedPlayedSeconds;
 		Assert.InRange(played, 3, 10);
 
-		Restart();
+		TestWorld.Restart();
 		rewards = GameEngineSingleton<RewardManager>.Instance;
 		RewardItem quickGame = rewards.rewardItems.Single(item => item.name == "GameModeQuickGame");
 		Assert.True(quickGame.unlocked);
@@ -52,7 +44,7 @@ public class EngineLayerTests
 		Storage().Reset();
 		Assert.False(quickGame.unlocked);
 		Assert.Equal(0, rewards.RewardCount(RewardConditionType.TutorialStarted));
-		Restart();
+		TestWorld.Restart();
 		Assert.False(GameEngineSingleton<RewardManager>.Instance.rewardItems.Single(item => item.name == "GameModeQuickGame").unlocked);
 		Assert.Equal(GameEngineStorage.InstallType.FREE, Storage().appFirstInstallType);
 	}
@@ -74,7 +66,7 @@ public class EngineLayerTests
 		// Saving the options writes the season flags set before too.
 		profile.SaveGameOptionsForGameMode(Mode("GameModeQuickGame"));
 
-		Restart();
+		TestWorld.Restart();
 		profile = GameEngineSingleton<PlayerProfile>.Instance;
 		profile.LoadGameOptionsForGameMode(Mode("GameModeSeason"));
 		Assert.Equal((0, false, 0, 0, 0), (profile.level, profile.autoRun, profile.time, profile.teamColors[0], profile.teamColors[1]));
@@ -105,7 +97,7 @@ public class EngineLayerTests
 		}
 		Storage().Save();
 
-		Restart();
+		TestWorld.Restart();
 		PlayerProfile profile = GameEngineSingleton<PlayerProfile>.Instance;
 		players = profile.partyPlayers;
 		// Totals 700, 680, -570; player 4 (2200) is disabled.
@@ -182,7 +174,7 @@ public class EngineLayerTests
 		// Another device: the missing storage file is restored and read at the next start.
 		TestWorld.Start("Loading");
 		Assert.Equal(1, Load(save));
-		Restart();
+		TestWorld.Restart();
 		Assert.Equal(7, Storage().plist.getInt("Progress", 0));
 		// A file name reaching outside the storage folder is refused; the other file is restored.
 		Assert.Equal(1, Load(SaveList("1.0.0", 0, "../outside.txt")));

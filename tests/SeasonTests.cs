@@ -45,6 +45,18 @@ public class SeasonTests
 		return small;
 	}
 
+	// The small season, its videos watched, started from the season menu.
+	static MenuGameModeSeason StartSmallSeason(out SeasonDefinition small)
+	{
+		TestWorld.Start("Loading");
+		small = AddSmallSeason();
+		small.IncWatchedVideos();
+		small.IncWatchedVideos();
+		MenuGameModeSeason m = OpenSeasonMenu(small);
+		TestWorld.Do("MenuGameModeSeason OnNextClicked");
+		return m;
+	}
+
 	static MenuGameModeSeason StartWorldAndOpen(int seasonPage = 0)
 	{
 		TestWorld.Start("Loading");
@@ -55,12 +67,7 @@ public class SeasonTests
 	static void Restart()
 	{
 		GameEngineSingleton<GameEngineStorage>.Instance.Save();
-		string path = Engine.PersistentDataPath;
-		Engine.Reset();
-		Engine.PersistentDataPath = path;
-		Scenes.RegisterAll();
-		Engine.LoadScene("Loading");
-		Engine.RunFrames(2);
+		TestWorld.Restart();
 	}
 
 	static List<PanelRoundTableEntry> Rows(MenuGameModeSeason m) =>
@@ -239,12 +246,8 @@ public class SeasonTests
 	[Fact]
 	public void AByeIsSimulatedPastAndALeagueWithoutKnockoutEndsWithTheTable()
 	{
-		TestWorld.Start("Loading");
-		SeasonDefinition small = AddSmallSeason();
-		small.IncWatchedVideos();
-		small.IncWatchedVideos();
-		MenuGameModeSeason m = OpenSeasonMenu(small);
-		TestWorld.Do("MenuGameModeSeason OnNextClicked");
+		SeasonDefinition small;
+		MenuGameModeSeason m = StartSmallSeason(out small);
 		// Team 01 sits out round 1 (five teams): the menu plays it and shows round 2.
 		Assert.Equal("回合 2 / 5", m.labelSeasonInfoStat.text);
 		Assert.Equal("0 0 0 0 0", RowText(Row(m, "Team 01")));
@@ -262,12 +265,8 @@ public class SeasonTests
 	[Fact]
 	public void TheLastMatchPlayedInTheGameEndsTheSeasonAndHudAndMenuShowTheSamePlace()
 	{
-		TestWorld.Start("Loading");
-		SeasonDefinition small = AddSmallSeason();
-		small.IncWatchedVideos();
-		small.IncWatchedVideos();
-		MenuGameModeSeason m = OpenSeasonMenu(small);
-		TestWorld.Do("MenuGameModeSeason OnNextClicked");
+		SeasonDefinition small;
+		MenuGameModeSeason m = StartSmallSeason(out small);
 		for (int round = 2; round <= 4; round++) {
 			TestWorld.Do("MenuGameModeSeason Simulate 1");
 		}

@@ -24,6 +24,18 @@ public static class TestWorld
 	public static void Start(string scene)
 	{
 		Reset();
+		Load(scene);
+	}
+
+	// The game started again on the same storage folder, at the Loading scene.
+	public static void Restart()
+	{
+		Reset(Engine.PersistentDataPath);
+		Load("Loading");
+	}
+
+	static void Load(string scene)
+	{
 		Scenes.RegisterAll();
 		Engine.LoadScene(scene);
 		Engine.RunFrames(2);
