@@ -256,9 +256,11 @@ public static class GameScene
 		swipe.SetActive(false);
 		hud.swipeImage = swipe.transform;
 		hud.GetComponent<Joypad>().controls = Obj("Controls", t);
+		hud.buttonPause = LoadingScene.Btn("ButtonPause", t, "Pause", hud.OnPauseClicked);
+		hud.buttonRecord = LoadingScene.Btn("ButtonRecord", t, "Replay", hud.OnRecordClicked);
 
-		hud.prefabTutorDialog = Obj("DialogTutor", prefabs).AddComponent<DialogTutor>();
-		hud.prefabDialog = Obj("Dialog", prefabs).AddComponent<Dialog>();
+		hud.prefabTutorDialog = LoadingScene.BuildDialog<DialogTutor>(prefabs);
+		hud.prefabDialog = LoadingScene.BuildDialog<Dialog>(prefabs);
 		GameObject bubble = Obj("RewardBubble", prefabs);
 		bubble.AddComponent<AudioSource>();
 		bubble.AddComponent<Animator>().runtimeAnimatorController = new RuntimeAnimatorController { name = "RewardBubble" };
@@ -285,10 +287,17 @@ public static class GameScene
 			pause.labelStatsTeam1[row] = Label("Stat" + row + ".1", pause.transform);
 			pause.labelStatsTeam2[row] = Label("Stat" + row + ".2", pause.transform);
 		}
+		pause.buttonResume = LoadingScene.Btn("ButtonResume", pause.transform, "Resume", pause.OnResumeClicked).gameObject;
+		LoadingScene.Btn("ButtonMainMenu", pause.transform, "Main menu", pause.OnMainMenuClicked);
 		hud.menuPause = pause;
-		hud.menuRecord = Menu<MenuRecord>("MenuRecord", manager);
+		MenuRecord record = hud.menuRecord = Menu<MenuRecord>("MenuRecord", manager);
+		LoadingScene.Btn("ButtonRewind", record.transform, "Rewind", record.OnRewindClicked);
+		LoadingScene.Btn("ButtonPlayPause", record.transform, "Play/pause", record.OnPlayPauseClicked);
+		record.sliderPosition = LoadingScene.Add<Slider>("SliderPosition", record.transform);
+		record.sliderPosition.gameObject.AddComponent<ControlInput>().changed = () => record.OnSeek(record.sliderPosition.value);
 		hud.menuSeasonDone = Menu<MenuSeasonDone>("MenuSeasonDone", manager);
 		hud.menuSeasonDone.hud = hud;
+		LoadingScene.Btn("ButtonContinue", hud.menuSeasonDone.transform, "Continue", hud.menuSeasonDone.OnContinueClicked);
 	}
 
 	static T Menu<T>(string name, GameObject manager) where T : Component

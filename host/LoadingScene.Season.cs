@@ -48,7 +48,7 @@ public static partial class LoadingScene
 		m.labelSeasonCompleteTeamName = Label("LabelTeamName", complete, "");
 
 		m.pabelRoundTable = Obj("PanelRoundTable", pages).transform;
-		Label("LabelTableColumns", m.pabelRoundTable, "Team | G | W | L | % | Pts");
+		Label("LabelTableColumns", m.pabelRoundTable, "Team | G | Pts | W | L | %");
 		m.panelRoundTableContent = Obj("RoundTableContent", m.pabelRoundTable).transform;
 
 		// The bracket: nodes "PanelKnockoutNode.<round>.<column>" in seven columns of 4, 2, 1, 1, 1, 2 and 4.

@@ -40,7 +40,7 @@ public static partial class LoadingScene
 		gameSettings = Menu<MenuGameSettings>("MenuGameSettings", "Match settings");
 		selectSide = Menu<MenuSelectSide>("MenuSelectSide", "Select side");
 		season = Menu<MenuGameModeSeason>("MenuGameModeSeason", "Season");
-		dialog = BuildDialog();
+		dialog = BuildDialog<Dialog>(templates);
 		BuildManager();
 		BuildMain();
 		BuildGameMode();
@@ -300,10 +300,10 @@ public static partial class LoadingScene
 		Btn("ButtonClose", view, "Close", android.Showdalbetrapush);
 	}
 
-	// The dialog prefab that menus instantiate and push.
-	static Dialog BuildDialog()
+	// A dialog prefab that menus instantiate and push (also the Game scene's).
+	public static T BuildDialog<T>(Transform parent) where T : Dialog
 	{
-		Dialog d = Add<Dialog>("Dialog", templates);
+		T d = Add<T>(typeof(T).Name, parent);
 		d.gameObject.AddComponent<CanvasGroup>();
 		d.labelHeader = Label("LabelHeader", d.transform, "");
 		d.labelTitle = Label("LabelTitle", d.transform, "");

@@ -8,7 +8,7 @@ using UnityEngine.UI;
 using UnityEngine.StandIn;
 
 // The Unity player's part and nothing more: loads the scene named on the command line, runs the player loop,
-// takes lines "<object name> <public method> [argument]" from standard input as clicks and prints the screen.
+// takes command lines from standard input (clicks, handler calls, keys, waits) and prints the screen.
 public static class Host
 {
 	public const int FramesPerCommand = 60;
@@ -29,12 +29,12 @@ public static class Host
 			string line;
 			bool first = true;
 			if (!Console.IsInputRedirected) {
-				Console.WriteLine(Screen());
+				PrintScreen();
 				first = false;
 			}
 			while ((line = Console.ReadLine()) != null) {
 				if (first) {
-					Console.WriteLine(Screen());
+					PrintScreen();
 					first = false;
 				}
 				if (line.Trim().Length == 0) {
@@ -42,15 +42,15 @@ public static class Host
 				}
 				Console.WriteLine("> " + line);
 				try {
-					Execute(line);
+					Print(Execute(line));
 				} catch (Exception e) {
 					Console.WriteLine("! " + (e.InnerException ?? e).Message);
 				}
-				Console.WriteLine(Screen());
+				PrintScreen();
 				lines.Add(line);
 			}
 			if (first) {
-				Console.WriteLine(Screen());
+				PrintScreen();
 			}
 		}
 		if (scene == "Game" && lines.Count == 0) {
@@ -58,6 +58,20 @@ public static class Host
 		}
 		ReplacementServer.StopAll();
 		return 0;
+	}
+
+	static void Print(string text)
+	{
+		if (!string.IsNullOrEmpty(text)) {
+			Console.WriteLine(text);
+		}
+	}
+
+	// What the game asked outside itself, then the screen.
+	static void PrintScreen()
+	{
+		Print(Outside());
+		Console.WriteLine(Screen());
 	}
 
 	// Plays the running match to its final whistle, printing each period's score and the result.
@@ -76,37 +90,73 @@ public static class Host
 		Console.WriteLine(game.endMatch >= 3 ? "Final: " + Score(game) + ", " + (game.won == Game.Team.NotSet ? "draw" : game.won + " wins") : "The match did not end.");
 	}
 
-	// Runs one command line: "<object name> <public method> [argument]", "wait <seconds>", "key <KeyCode>" or
-	// "joysticks <name>,<name>..." (the connected controllers).
-	public static void Execute(string line)
+	// Runs one command line: "<object> <public method> [argument]", "click <object>", "show <object>",
+	// "wait <seconds>", "key <KeyCode>", "press <KeyCode>", "release <KeyCode>" or "joysticks <name>,<name>..."
+	// (the connected controllers). An object is named "<name>" or "<name>#<n>" (Find). What a command refuses
+	// it throws as an InvalidOperationException; "show" returns its lines.
+	public static string Execute(string line)
 	{
 		string[] parts = line.Trim().Split(new[] { ' ' }, 2, StringSplitOptions.RemoveEmptyEntries);
 		if (parts[0] == "joysticks") {
 			InputDriver.SetJoysticks(parts.Length > 1 ? parts[1].Split(',') : new string[0]);
 			Engine.RunFrames(2);
-			return;
+			return null;
+		}
+		if (parts[0] == "show") {
+			return Show(Find(parts[1]), "");
 		}
 		parts = line.Trim().Split(new[] { ' ' }, 3, StringSplitOptions.RemoveEmptyEntries);
 		if (parts[0] == "wait") {
 			Engine.RunSeconds(float.Parse(parts[1], System.Globalization.CultureInfo.InvariantCulture));
-			return;
+			return null;
 		}
-		if (parts[0] == "key") {
+		if (parts[0] == "key" || parts[0] == "press" || parts[0] == "release") {
 			KeyCode key = (KeyCode)Enum.Parse(typeof(KeyCode), parts[1], true);
-			InputDriver.Press(key);
+			if (parts[0] != "release") {
+				InputDriver.Press(key);
+			}
 			Engine.RunFrames(2);
+			if (parts[0] == "press") {
+				return null;
+			}
 			InputDriver.Release(key);
+			if (parts[0] == "release") {
+				Engine.RunFrames(2);
+				return null;
+			}
+		} else if (parts[0] == "click") {
+			GameObject target = Find(parts[1]);
+			Button button = target.GetComponent<Button>();
+			if (button == null || !button.IsActive()) {
+				throw new InvalidOperationException(target.name + " is no button");
+			}
+			Refuse(target);
+			button.onClick.Invoke();
 		} else {
 			if (parts.Length < 2) {
 				throw new ArgumentException("expected: <object name> <public method> [argument]");
 			}
-			GameObject target = FindAny(parts[0]);
-			if (target == null) {
-				throw new ArgumentException("no object named " + parts[0]);
-			}
+			GameObject target = Find(parts[0]);
+			Refuse(target);
 			Invoke(target, parts[1], parts.Length > 2 ? parts[2] : null);
 		}
 		Engine.RunFrames(FramesPerCommand);
+		return null;
+	}
+
+	// A player can't use an object whose own Button, or an enclosing CanvasGroup, is not interactable.
+	static void Refuse(GameObject target)
+	{
+		Button button = target.GetComponent<Button>();
+		if (button != null && !button.interactable) {
+			throw new InvalidOperationException(target.name + " is not interactable");
+		}
+		for (Transform t = target.transform; t != null; t = t.parent) {
+			CanvasGroup group = t.GetComponent<CanvasGroup>();
+			if (group != null && group.enabled && !group.interactable) {
+				throw new InvalidOperationException(target.name + " is not interactable (CanvasGroup of " + t.name + ")");
+			}
+		}
 	}
 
 	static void Invoke(GameObject target, string method, string argument)
@@ -127,10 +177,41 @@ public static class Host
 	static object Convert(string value, Type type)
 	{
 		if (type == typeof(string)) return value;
-		if (type == typeof(GameObject)) return FindAny(value);
-		if (typeof(Component).IsAssignableFrom(type)) return FindAny(value).GetComponent(type);
+		if (type == typeof(GameObject)) return Find(value);
+		if (typeof(Component).IsAssignableFrom(type)) return Find(value).GetComponent(type);
 		if (type.IsEnum) return Enum.Parse(type, value, true);
 		return System.Convert.ChangeType(value, type, System.Globalization.CultureInfo.InvariantCulture);
+	}
+
+	// The object a command names: "<name>#<n>" is the n-th active object of that name in hierarchy order, a
+	// plain name the first. A name that only inactive objects have is refused.
+	public static GameObject Find(string spec)
+	{
+		string name = spec;
+		int n = 1;
+		int hash = spec.LastIndexOf('#');
+		if (hash > 0 && int.TryParse(spec.Substring(hash + 1), out n)) {
+			name = spec.Substring(0, hash);
+		}
+		GameObject found = Hierarchy(Engine.SceneObjects().Where(g => g.transform.parent == null).Select(g => g.transform))
+			.Where(g => g.name == name && g.activeInHierarchy).Skip(n - 1).FirstOrDefault();
+		if (found != null) {
+			return found;
+		}
+		if (FindAny(name) != null) {
+			throw new InvalidOperationException(spec + " is not active");
+		}
+		throw new ArgumentException("no active object named " + spec);
+	}
+
+	static IEnumerable<GameObject> Hierarchy(IEnumerable<Transform> level)
+	{
+		foreach (Transform t in level) {
+			yield return t.gameObject;
+			foreach (GameObject child in Hierarchy(t.Cast<Transform>())) {
+				yield return child;
+			}
+		}
 	}
 
 	// An active object of that name, else an inactive one in the scene.
@@ -142,6 +223,56 @@ public static class Host
 		}
 		return Engine.SceneObjects().FirstOrDefault(g => g.name == name);
 	}
+
+	// An object's active subtree, a line each: its name, and what a person sees of its image (shown or not, and
+	// its colour), its Selectable or CanvasGroup (interactable or not, the group's alpha) and its text.
+	static string Show(GameObject target, string indent)
+	{
+		StringBuilder lines = new StringBuilder(indent + target.name);
+		Image image = target.GetComponent<Image>();
+		if (image != null) {
+			lines.Append(" | image " + (image.enabled ? "on " : "off ") + image.color);
+		}
+		Selectable selectable = target.GetComponent<Selectable>();
+		if (selectable != null) {
+			lines.Append(selectable.interactable ? " | interactable" : " | not interactable");
+		}
+		CanvasGroup group = target.GetComponent<CanvasGroup>();
+		if (group != null) {
+			lines.Append(" | group " + (group.interactable ? "interactable" : "not interactable") + " alpha " + group.alpha);
+		}
+		Text text = target.GetComponent<Text>();
+		if (text != null && text.enabled) {
+			lines.Append(" | \"" + text.text.Replace("\n", " ") + "\"");
+		}
+		foreach (Transform child in target.transform) {
+			if (child.gameObject.activeSelf) {
+				lines.Append("\n" + Show(child.gameObject, indent + "  "));
+			}
+		}
+		return lines.ToString();
+	}
+
+	// One line for each thing the game asked outside itself since the last call: the Android plugin's calls, the
+	// URLs opened and a quit.
+	public static string Outside()
+	{
+		List<string> lines = new List<string>();
+		pluginCallsShown = Math.Min(pluginCallsShown, AndroidPlugin.Calls.Count);
+		lines.AddRange(AndroidPlugin.Calls.Skip(pluginCallsShown).Select(call => "Android plugin: " + call));
+		pluginCallsShown = AndroidPlugin.Calls.Count;
+		urlsShown = Math.Min(urlsShown, AppRecord.OpenedUrls.Count);
+		lines.AddRange(AppRecord.OpenedUrls.Skip(urlsShown).Select(url => "URL opened: " + url));
+		urlsShown = AppRecord.OpenedUrls.Count;
+		if (AppRecord.QuitCalled && !quitShown) {
+			lines.Add("Quit");
+		}
+		quitShown = AppRecord.QuitCalled;
+		return string.Join("\n", lines);
+	}
+
+	static int pluginCallsShown, urlsShown;
+	static bool quitShown;
 
 	// What a person would see: in the Game scene the score, period and clock; elsewhere every open menu with
 	// the texts of its active UI.

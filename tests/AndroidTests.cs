@@ -107,6 +107,7 @@ public class AndroidTests : IDisposable
 	{
 		Start(2);
 		GameObject item = Find("Item(Clone)2");
+		TestWorld.Do("click ButtonCrossPromotion");
 		TestWorld.Do("Item(Clone)2 ToDalbetrapush");
 		Assert.Equal(new[] { Text(item, "links") }, AppRecord.OpenedUrls);
 		Assert.Contains("OnClickEven Sample Game 2游戏点击查看数", AndroidPlugin.Calls);

@@ -90,6 +90,7 @@ public class MenuTests
 		Assert.Equal("通过完成各种任务来赢取新的篮球、灌篮等奖励...", Find<MenuButtonGameModeReward>("MenuButtonGameModeReward").labelScrollText.text);
 		Item("GameModeSeason").unlocked = true;
 		Item("GameModeGraveyard").unlocked = true;
+		TestWorld.UnlockMode("QuickGame");
 		GameEngineSingleton<RewardManager>.Instance.isNewRewardAvailable = true;
 		TestWorld.Do("MenuGameMode OnBackClicked");
 		TestWorld.Do("MenuMain OnPlayClicked");

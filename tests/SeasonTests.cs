@@ -14,6 +14,7 @@ public class SeasonTests
 	// The season menu with the season on that page of the season pager (sortNo order: League, Cup, ...).
 	static MenuGameModeSeason OpenSeasonMenu(int seasonPage = 0)
 	{
+		TestWorld.UnlockMode("Season");
 		TestWorld.Do("MenuMain OnPlayClicked");
 		TestWorld.Do("MenuButtonGameModeSeason OnClicked");
 		MenuGameModeSeason m = MenuGameModeSeason.instance;
@@ -291,9 +292,10 @@ public class SeasonTests
 		string place = done.labelRank.text;
 		Assert.Equal("冠军", place);
 
-		Engine.LoadScene("Loading");
-		Engine.RunFrames(2);
-		m = OpenSeasonMenu();
+		TestWorld.Do("click ButtonContinue");
+		TestWorld.Do("click ButtonMainMenu");
+		m = MenuGameModeSeason.instance;
+		Assert.True(m.gameObject.activeInHierarchy);
 		Assert.Same(small, m.selectedSeason);
 		Assert.Equal(place, m.labelSeasonCompleteResult.text);
 		Assert.Equal("4 4 0 100 4", RowText(Row(m, "Team 01")));

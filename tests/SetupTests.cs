@@ -26,6 +26,7 @@ public class SetupTests
 	static void OpenMode(string mode)
 	{
 		TestWorld.Start("Loading");
+		TestWorld.UnlockMode(mode);
 		TestWorld.Do("MenuMain OnPlayClicked");
 		TestWorld.Do("MenuButtonGameMode" + mode + " OnClicked");
 	}
@@ -117,6 +118,7 @@ public class SetupTests
 		Assert.Equal(2, Storage.getInt("Party.Difficulty", 0));
 		TestWorld.Do("MenuGameModePartyMode OnBackClicked");
 		TestWorld.Do("MenuGameSettings OnBackClicked");
+		TestWorld.UnlockMode("QuickGame");
 		TestWorld.Do("MenuEditTeams OnBackClicked");
 
 		TestWorld.Do("MenuButtonGameModeQuickGame OnClicked");
@@ -152,6 +154,7 @@ public class SetupTests
 	public void SideSelectionWaitsForEveryControllerAndStartsWithTheirSides()
 	{
 		TestWorld.Start("Loading");
+		TestWorld.UnlockMode("Friendly");
 		InputDriver.SetJoysticks("Pad 1", "Pad 2");
 		TestWorld.Do("MenuMain OnPlayClicked");
 		TestWorld.Do("MenuButtonGameModeFriendly OnClicked");
@@ -225,7 +228,8 @@ public class SetupTests
 		Assert.Same(Profile.partyPlayers[0], Profile.partyPlayer);
 		Assert.Equal("玩家 1", GameObject.Find("Hud").GetComponent<Hud>().labelPartyPlayerName[0].text);
 
-		TestWorld.Do("MenuPause OnMainMenuClicked");
+		TestWorld.Do("click ButtonPause");
+		TestWorld.Do("click ButtonMainMenu");
 		m = Find<MenuGameModePartyMode>("MenuGameModePartyMode");
 		Assert.Same(m, Current);
 		Assert.Equal((1, 0), (Profile.partyPlayers[0].lastRoundPlayed, Profile.partyPlayers[1].lastRoundPlayed));

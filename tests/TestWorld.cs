@@ -41,6 +41,17 @@ public static class TestWorld
 		Engine.RunFrames(2);
 	}
 
+	// The progress that lets a player press a mode button: the rewards menu visited and the button's reward item
+	// unlocked. Called before the mode menu opens, where the buttons look at their locks.
+	public static void UnlockMode(string mode)
+	{
+		GameEngineSingleton<GameEngineStorage>.Instance.plist.setBool("HasVisitedRewardsMenu", true);
+		RewardItem item = Host.FindAny("MenuButtonGameMode" + mode).GetComponent<MenuButtonGameMode>().lockedByRewardItem;
+		if (item != null) {
+			item.unlocked = true;
+		}
+	}
+
 	public static void Do(string line)
 	{
 		Host.Execute(line);
