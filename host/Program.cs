@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.Linq;
 using System.Reflection;
 using System.Text;
@@ -91,7 +92,8 @@ public static class Host
 	}
 
 	// Runs one command line: "<object> <public method> [argument]", "click <object>", "show <object>",
-	// "wait <seconds>", "key <KeyCode>", "press <KeyCode>", "release <KeyCode>" or "joysticks <name>,<name>..."
+	// "touch <x> <y>", "touch <object>", "wait <seconds>", "key <KeyCode>", "press <KeyCode>", "release <KeyCode>"
+	// or "joysticks <name>,<name>..."
 	// (the connected controllers). An object is named "<name>" or "<name>#<n>" (Find). What a command refuses
 	// it throws as an InvalidOperationException; "show" returns its lines.
 	public static string Execute(string line)
@@ -124,6 +126,8 @@ public static class Host
 				Engine.RunFrames(2);
 				return null;
 			}
+		} else if (parts[0] == "touch") {
+			Touch(line.Trim().Substring(5).Trim());
 		} else if (parts[0] == "click") {
 			GameObject target = Find(parts[1]);
 			Button button = target.GetComponent<Button>();
@@ -142,6 +146,24 @@ public static class Host
 		}
 		Engine.RunFrames(FramesPerCommand);
 		return null;
+	}
+
+	// A tap at a screen point "<x> <y>" (pixels, origin bottom left) or where the main camera shows an object;
+	// a point off the screen is refused.
+	static void Touch(string target)
+	{
+		string[] xy = target.Split(' ');
+		float x, y;
+		Vector3 point;
+		if (xy.Length == 2 && float.TryParse(xy[0], NumberStyles.Float, CultureInfo.InvariantCulture, out x) && float.TryParse(xy[1], NumberStyles.Float, CultureInfo.InvariantCulture, out y)) {
+			point = new Vector3(x, y, 1);
+		} else {
+			point = Camera.main.WorldToScreenPoint(Find(target).transform.position);
+		}
+		if (point.x < 0 || point.x > UnityEngine.Screen.width || point.y < 0 || point.y > UnityEngine.Screen.height || point.z <= 0) {
+			throw new InvalidOperationException(target + " is off the screen (" + (int)point.x + ", " + (int)point.y + ")");
+		}
+		InputDriver.Tap(point);
 	}
 
 	// A player can't use an object whose own Button, or an enclosing CanvasGroup, is not interactable.
@@ -231,7 +253,8 @@ public static class Host
 		StringBuilder lines = new StringBuilder(indent + target.name);
 		Image image = target.GetComponent<Image>();
 		if (image != null) {
-			lines.Append(" | image " + (image.enabled ? "on " : "off ") + image.color);
+			Color c = image.color;
+			lines.Append(string.Format(CultureInfo.InvariantCulture, " | image {0} RGBA({1:F2}, {2:F2}, {3:F2}, {4:F2})", image.enabled ? "on" : "off", c.r, c.g, c.b, c.a));
 		}
 		Selectable selectable = target.GetComponent<Selectable>();
 		if (selectable != null) {
@@ -239,7 +262,7 @@ public static class Host
 		}
 		CanvasGroup group = target.GetComponent<CanvasGroup>();
 		if (group != null) {
-			lines.Append(" | group " + (group.interactable ? "interactable" : "not interactable") + " alpha " + group.alpha);
+			lines.Append(" | group " + (group.interactable ? "interactable" : "not interactable") + " alpha " + group.alpha.ToString(CultureInfo.InvariantCulture));
 		}
 		Text text = target.GetComponent<Text>();
 		if (text != null && text.enabled) {
@@ -303,7 +326,9 @@ public static class Host
 	{
 		Hud hud = UnityEngine.Object.FindObjectOfType<Hud>();
 		string clock = hud != null && hud.timeText != null ? hud.timeText.text : ((int)game.time).ToString();
-		return "Period " + game.period + (game.overtime ? " (overtime)" : "") + "  " + Score(game) + "  clock " + clock;
+		Stick holder = game.stat_score == null ? null : game.HasBall();
+		string ball = game.kickoff == 3 ? "thrown up" : game.kickoff != 0 ? "with the referee" : holder == null ? "free" : holder.team + (game.HasCtrl(holder.KI, false) ? " (yours)" : "");
+		return "Period " + game.period + (game.overtime ? " (overtime)" : "") + "  " + Score(game) + "  clock " + clock + "  ball " + ball + " at x " + GameObject.Find("Ball").transform.position.x.ToString("0");
 	}
 
 	static string Score(Game game)

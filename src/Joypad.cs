@@ -145,7 +145,8 @@ public class Joypad : MonoBehaviour
 		return false;
 	}
 
-	// A held button counts again only after a release.
+	// A held button counts again only after a release. The game's own press of the last frame (button1, e.g. a
+	// tap in automatic running) is no leftover and keeps its start.
 	void Forget(int p, int button)
 	{
 		for (int b = 1; b <= 2; b++)
@@ -154,7 +155,8 @@ public class Joypad : MonoBehaviour
 			{
 				ButtonState state = buttons[p, b];
 				state.blocked = state.blocked || (state.held && p != Simulated);
-				state.held = state.start = state.end = false;
+				state.start = state.start && p == Simulated;
+				state.held = state.end = false;
 			}
 		}
 	}

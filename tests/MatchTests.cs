@@ -116,33 +116,34 @@ public class MatchTests : IDisposable
 	public void KeysMoveThePlayerPassAndShoot()
 	{
 		Game game = Match("QuickGame");
-		// The tip-off: jump with the pass key when the referee has thrown the ball up.
-		Assert.True(RunUntil(() => game.kickoff == 3, 20));
-		Engine.RunFrames(35);
-		Hold(KeyCode.LeftControl, 3);
 		Assert.True(RunUntil(() => game.HasBall() != null && game.HasBall().team == Game.Team.Team1 && game.isGameRunning, 60));
 		Stick player = game.HasBall();
 		Assert.True(game.HasCtrl(player.KI));
 
+		// The host's held keys: a direction held across a wait, a pass aimed with a held direction, and the shot
+		// key held to the top of the jump, then released.
 		float x = player.pos3d.x;
-		Hold(KeyCode.RightArrow, 60);
+		TestWorld.Do("press RightArrow");
+		TestWorld.Do("wait 1");
+		TestWorld.Do("release RightArrow");
 		Assert.True(player.pos3d.x > x + 1);
 
 		int passes = game.stat_passes[1];
-		InputDriver.Press(KeyCode.UpArrow);
-		Hold(KeyCode.LeftControl, 4);
-		InputDriver.Release(KeyCode.UpArrow);
+		TestWorld.Do("press UpArrow");
+		TestWorld.Do("key LeftControl");
+		TestWorld.Do("release UpArrow");
 		Assert.NotSame(player, game.HasBall());
 		Assert.True(game.stat_passes[1] > passes || game.getBall == -1);
 
 		Assert.True(RunUntil(() => PlayerHasBall(game), 60));
 		int shots = game.stat_shots[1];
-		InputDriver.Press(KeyCode.LeftAlt);
-		Engine.RunFrames(30);
+		TestWorld.Do("press LeftAlt");
+		TestWorld.Do("wait 0.45");
 		Assert.NotEqual(0, game.HasBall().shot);
-		InputDriver.Release(KeyCode.LeftAlt);
-		Engine.RunFrames(2);
+		TestWorld.Do("release LeftAlt");
 		Assert.Equal(shots + 1, game.stat_shots[1]);
+		TestWorld.Do("click ButtonPause");
+		Assert.Contains("投篮 | " + (shots + 1) + " |", TestWorld.Screen());
 	}
 
 	[Fact]

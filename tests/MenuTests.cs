@@ -18,6 +18,8 @@ public class MenuTests
 	static RewardItem Item(string name) => GameEngineSingleton<RewardManager>.Instance.rewardItems.First(i => i.name == name);
 	static List<NodeRewardItem> Rows => Find<MenuReward>("MenuReward").scrollRect.content.Cast<Transform>().Select(t => t.GetComponent<NodeRewardItem>()).ToList();
 	static NodeRewardItem Row(string item) => Rows.First(r => r.rewardItem.name == item);
+	// The host's name of a row's button: "<button>#<n>", n counting the rows that show that button.
+	static string RowButton(NodeRewardItem row, string button) => button + "#" + (Rows.Where(r => r.transform.Find(button).gameObject.activeSelf).ToList().IndexOf(row) + 1);
 
 	static void OpenRewards()
 	{
@@ -55,8 +57,9 @@ public class MenuTests
 		TestWorld.Do("MenuMoreGames OnBackClicked");
 		Assert.Same(main, Manager.CurrentMenu);
 		Assert.False(main.menuMoreGames.gameObject.activeSelf);
-		TestWorld.Do("MenuMain OnAskQuit");
-		Assert.Contains("ExitGame", AndroidPlugin.Calls);
+		TestWorld.Do("click ButtonQuit");
+		Assert.Equal("Android plugin: ExitGame", Host.Outside());
+		Assert.Equal("", Host.Outside());
 		TestWorld.Do("key Return");
 		Assert.Same(main.menuGameMode, Manager.CurrentMenu);
 		Assert.False(main.gameObject.activeSelf);
@@ -73,8 +76,8 @@ public class MenuTests
 		Dialog dialog = Assert.IsType<Dialog>(Manager.CurrentMenu);
 		Assert.Contains("[Dialog(Clone)] 检测到新版本 | 请下载最新版本", TestWorld.Screen());
 		Assert.Same(dialog.panelButtonRight, GameEngineSingleton<GameEngineInput>.Instance.selectedGameObject);
-		TestWorld.Do("Dialog(Clone) OnRightClicked");
-		Assert.Equal(new[] { GameEngine.buildConfiguration.appStoreURL }, AppRecord.OpenedUrls);
+		TestWorld.Do("click PanelButtonRight");
+		Assert.Equal("URL opened: " + GameEngine.buildConfiguration.appStoreURL, Host.Outside());
 		Assert.True(dialog == null);
 		Assert.Same(Find<MenuMain>("MenuMain"), Manager.CurrentMenu);
 	}
@@ -201,11 +204,10 @@ public class MenuTests
 		Assert.Equal(GameEngineSingleton<RewardManager>.Instance.rewardItems.Count, Rows.Count);
 		Assert.Equal(Rows.Select(r => r.rewardItem.unlocked).OrderBy(u => u), Rows.Select(r => r.rewardItem.unlocked));
 		Assert.True(Storage.getBool("HasVisitedRewardsMenu", false));
-		foreach (var (item, button, click) in new (string, string, System.Action<NodeRewardItem>)[] {
-			("DunkReverse", "ButtonLikeFacebook", r => r.OnLikeFacebook()), ("DunkBetween", "ButtonLikeTwitter", r => r.OnLikeTwitter()), ("BallRated", "ButtonRate", r => r.OnRateApp()) }) {
+		foreach (var (item, button) in new[] { ("DunkReverse", "ButtonLikeFacebook"), ("DunkBetween", "ButtonLikeTwitter"), ("BallRated", "ButtonRate") }) {
 			NodeRewardItem row = Row(item);
 			Assert.True(row.transform.Find(button).gameObject.activeSelf);
-			click(row);
+			TestWorld.Do("click " + RowButton(row, button));
 			Assert.True(Item(item).unlocked);
 			Assert.True(row.buttonRewardOnOffState.gameObject.activeSelf && !row.transform.Find(button).gameObject.activeSelf);
 		}
@@ -218,9 +220,10 @@ public class MenuTests
 		NodeRewardItem row = Row("GameModeSeason");
 		Assert.Equal("还剩3 场视频", row.labelVideosLeft.text);
 		TestWorld.Do("MenuReward UpdateItems");
-		row.OnVideoWatchClicked();
-		TestWorld.Do("wait 0.1");
-		Assert.Equal(new[] { "ShowVideolAd" }, AndroidPlugin.Calls);
+		string button = RowButton(row, "ButtonWatchVideo");
+		Assert.NotEqual("ButtonWatchVideo#1", button);
+		TestWorld.Do("click " + button);
+		Assert.Equal("Android plugin: ShowVideolAd", Host.Outside());
 		Assert.Contains("No video available", TestWorld.Screen());
 		TestWorld.Do("wait 1.5");
 		Assert.DoesNotContain("No video available", TestWorld.Screen());

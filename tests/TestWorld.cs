@@ -11,6 +11,7 @@ public static class TestWorld
 	public static void Reset(string storageFolder = null)
 	{
 		Engine.Reset();
+		Host.Outside();
 		Engine.PersistentDataPath = storageFolder ?? Path.Combine(Path.GetTempPath(), "game-tests", Guid.NewGuid().ToString("N"));
 		foreach (Type type in typeof(Game).Assembly.GetTypes()) {
 			foreach (FieldInfo field in type.GetFields(BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic)) {
@@ -52,9 +53,9 @@ public static class TestWorld
 		}
 	}
 
-	public static void Do(string line)
+	public static string Do(string line)
 	{
-		Host.Execute(line);
+		return Host.Execute(line);
 	}
 
 	public static string Screen()

@@ -37,8 +37,8 @@ namespace UnityEngine
 		public static bool anyKeyDown => InputDriver.down.Count > 0;
 
 		public static bool touchSupported => false;
-		public static int touchCount => 0;
-		public static Touch GetTouch(int index) => throw new System.ArgumentException("Index out of bounds.");
+		public static int touchCount => InputDriver.touches.Count;
+		public static Touch GetTouch(int index) => InputDriver.touches[index];
 
 		public static string[] GetJoystickNames() => InputDriver.joysticks.ToArray();
 	}
@@ -46,8 +46,9 @@ namespace UnityEngine
 
 namespace UnityEngine.StandIn
 {
-	// Presses keys and moves the mouse for the host and the tests. A key pressed before frame N reads
-	// GetKeyDown during frame N only; GetKey while held.
+	// Presses keys, moves the mouse and taps the screen for the host and the tests. A key pressed before frame N
+	// reads GetKeyDown during frame N only; GetKey while held. A tap before frame N is a touch that begins in
+	// frame N and ends in frame N + 1.
 	public static class InputDriver
 	{
 		internal static readonly HashSet<KeyCode> held = new HashSet<KeyCode>();
@@ -57,6 +58,8 @@ namespace UnityEngine.StandIn
 		static HashSet<KeyCode> nextUp = new HashSet<KeyCode>();
 		internal static Vector3 mouse;
 		internal static readonly List<string> joysticks = new List<string>();
+		internal static List<Touch> touches = new List<Touch>();
+		static readonly List<Vector2> nextTaps = new List<Vector2>();
 
 		public static void Press(KeyCode key)
 		{
@@ -74,6 +77,8 @@ namespace UnityEngine.StandIn
 			if (buttonDown) Press(KeyCode.Mouse0); else Release(KeyCode.Mouse0);
 		}
 
+		public static void Tap(Vector2 position) => nextTaps.Add(position);
+
 		public static void SetJoysticks(params string[] names)
 		{
 			joysticks.Clear();
@@ -85,11 +90,14 @@ namespace UnityEngine.StandIn
 		{
 			var d = down; d.Clear(); down = nextDown; nextDown = d;
 			var u = up; u.Clear(); up = nextUp; nextUp = u;
+			touches = touches.FindAll(t => t.phase == TouchPhase.Began).ConvertAll(t => new Touch { position = t.position, phase = TouchPhase.Ended });
+			touches.AddRange(nextTaps.ConvertAll(p => new Touch { position = p, phase = TouchPhase.Began }));
+			nextTaps.Clear();
 		}
 
 		internal static void Clear()
 		{
-			held.Clear(); down.Clear(); up.Clear(); nextDown.Clear(); nextUp.Clear();
+			held.Clear(); down.Clear(); up.Clear(); nextDown.Clear(); nextUp.Clear(); touches.Clear(); nextTaps.Clear();
 			mouse = Vector3.zero;
 			joysticks.Clear();
 		}

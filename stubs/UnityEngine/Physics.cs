@@ -89,8 +89,17 @@ namespace UnityEngine
 		public Vector3 point { get; set; }
 	}
 
+	// A plane through a point; the side its normal points to is the inside (GeometryUtility's frustum).
 	public struct Plane
 	{
+		internal Vector3 normal;
+		internal float distance;
+
+		internal Plane(Vector3 inNormal, Vector3 inPoint)
+		{
+			normal = inNormal.normalized;
+			distance = -Vector3.Dot(normal, inPoint);
+		}
 	}
 
 	public class Rigidbody : Component

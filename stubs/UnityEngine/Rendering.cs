@@ -70,6 +70,16 @@ namespace UnityEngine
 			var dir = new Vector3(nx * tanHalf * aspect, ny * tanHalf, 1f);
 			return new Ray(transform.position, transform.rotation * dir);
 		}
+
+		// Where a world point is seen: a screen point (pixels, origin bottom left) with z the depth in front of the
+		// camera (ScreenPointToRay's inverse). The host's taps on objects use it.
+		public Vector3 WorldToScreenPoint(Vector3 position)
+		{
+			Vector3 local = Quaternion.Inverse(transform.rotation) * (position - transform.position);
+			float tanHalf = (float)Math.Tan(fovValue * 0.5f * Mathf.Deg2Rad);
+			float aspect = (float)Screen.width / Screen.height;
+			return new Vector3((local.x / (local.z * tanHalf * aspect) + 1f) * 0.5f * Screen.width, (local.y / (local.z * tanHalf) + 1f) * 0.5f * Screen.height, local.z);
+		}
 	}
 
 	public sealed class Canvas : Behaviour
@@ -108,10 +118,32 @@ namespace UnityEngine
 		public static void PlayClipAtPoint(AudioClip clip, Vector3 position, float volume) { }
 	}
 
-	// Camera framing only: every marker counts as visible.
+	// The camera's view as Unity's frustum planes (left, right, bottom, top, near 0.3 and far 1000, facing inwards),
+	// and whether a box is seen: it is, unless it lies wholly outside one plane.
 	public static class GeometryUtility
 	{
-		public static Plane[] CalculateFrustumPlanes(Camera camera) => new Plane[6];
-		public static bool TestPlanesAABB(Plane[] planes, Bounds bounds) => true;
+		public static Plane[] CalculateFrustumPlanes(Camera camera)
+		{
+			Transform t = camera.transform;
+			Vector3 f = t.forward, r = t.right, u = t.up, p = t.position;
+			float tanHalf = (float)Math.Tan(camera.fieldOfView * 0.5f * Mathf.Deg2Rad);
+			float tanSide = tanHalf * Screen.width / Screen.height;
+			return new[] {
+				new Plane(Vector3.Cross(u, f - r * tanSide), p), new Plane(Vector3.Cross(f + r * tanSide, u), p),
+				new Plane(Vector3.Cross(f - u * tanHalf, r), p), new Plane(Vector3.Cross(r, f + u * tanHalf), p),
+				new Plane(f, p + f * 0.3f), new Plane(-f, p + f * 1000f),
+			};
+		}
+
+		public static bool TestPlanesAABB(Plane[] planes, Bounds bounds)
+		{
+			foreach (Plane plane in planes)
+			{
+				Vector3 n = plane.normal, c = bounds.center, e = bounds.extents;
+				Vector3 farthest = new Vector3(c.x + (n.x < 0 ? -e.x : e.x), c.y + (n.y < 0 ? -e.y : e.y), c.z + (n.z < 0 ? -e.z : e.z));
+				if (Vector3.Dot(n, farthest) + plane.distance < 0) return false;
+			}
+			return true;
+		}
 	}
 }
