@@ -93,9 +93,8 @@ public static class Host
 
 	// Runs one command line: "<object> <public method> [argument]", "click <object>", "show <object>",
 	// "touch <x> <y>", "touch <object>", "wait <seconds>", "key <KeyCode>", "press <KeyCode>", "release <KeyCode>"
-	// or "joysticks <name>,<name>..."
-	// (the connected controllers). An object is named "<name>" or "<name>#<n>" (Find). What a command refuses
-	// it throws as an InvalidOperationException; "show" returns its lines.
+	// or "joysticks <name>,<name>..." (the connected controllers). An object is named "<name>" or "<name>#<n>"
+	// (Find). What a command refuses it throws as an InvalidOperationException; "show" returns its lines.
 	public static string Execute(string line)
 	{
 		string[] parts = line.Trim().Split(new[] { ' ' }, 2, StringSplitOptions.RemoveEmptyEntries);
@@ -112,27 +111,28 @@ public static class Host
 			Engine.RunSeconds(float.Parse(parts[1], System.Globalization.CultureInfo.InvariantCulture));
 			return null;
 		}
-		if (parts[0] == "key" || parts[0] == "press" || parts[0] == "release") {
+		if (parts[0] == "press" || parts[0] == "release") {
 			KeyCode key = (KeyCode)Enum.Parse(typeof(KeyCode), parts[1], true);
-			if (parts[0] != "release") {
+			if (parts[0] == "press") {
 				InputDriver.Press(key);
+			} else {
+				InputDriver.Release(key);
 			}
 			Engine.RunFrames(2);
-			if (parts[0] == "press") {
-				return null;
-			}
+			return null;
+		}
+		if (parts[0] == "key") {
+			KeyCode key = (KeyCode)Enum.Parse(typeof(KeyCode), parts[1], true);
+			InputDriver.Press(key);
+			Engine.RunFrames(2);
 			InputDriver.Release(key);
-			if (parts[0] == "release") {
-				Engine.RunFrames(2);
-				return null;
-			}
 		} else if (parts[0] == "touch") {
 			Touch(line.Trim().Substring(5).Trim());
 		} else if (parts[0] == "click") {
 			GameObject target = Find(parts[1]);
 			Button button = target.GetComponent<Button>();
 			if (button == null || !button.IsActive()) {
-				throw new InvalidOperationException(target.name + " is no button");
+				throw new InvalidOperationException(target.name + " has no active Button");
 			}
 			Refuse(target);
 			button.onClick.Invoke();

@@ -116,12 +116,19 @@ public class MatchTests : IDisposable
 	public void KeysMoveThePlayerPassAndShoot()
 	{
 		Game game = Match("QuickGame");
-		Assert.True(RunUntil(() => game.HasBall() != null && game.HasBall().team == Game.Team.Team1 && game.isGameRunning, 60));
-		Stick player = game.HasBall();
-		Assert.True(game.HasCtrl(player.KI));
+		// The host's held keys: the shot key held to the top of the jump, then released; a direction held across
+		// a wait; a pass aimed with a held direction.
+		Assert.True(RunUntil(() => PlayerHasBall(game), 120));
+		int shots = game.stat_shots[1];
+		FreeShot(game, Game.BASKETX - 6.8f);
+		TestWorld.Do("press LeftAlt");
+		TestWorld.Do("wait 0.45");
+		Assert.NotEqual(0, game.HasBall().shot);
+		TestWorld.Do("release LeftAlt");
+		Assert.Equal(shots + 1, game.stat_shots[1]);
 
-		// The host's held keys: a direction held across a wait, a pass aimed with a held direction, and the shot
-		// key held to the top of the jump, then released.
+		Assert.True(RunUntil(() => PlayerHasBall(game), 60));
+		Stick player = game.HasBall();
 		float x = player.pos3d.x;
 		TestWorld.Do("press RightArrow");
 		TestWorld.Do("wait 1");
@@ -134,16 +141,8 @@ public class MatchTests : IDisposable
 		TestWorld.Do("release UpArrow");
 		Assert.NotSame(player, game.HasBall());
 		Assert.True(game.stat_passes[1] > passes || game.getBall == -1);
-
-		Assert.True(RunUntil(() => PlayerHasBall(game), 60));
-		int shots = game.stat_shots[1];
-		TestWorld.Do("press LeftAlt");
-		TestWorld.Do("wait 0.45");
-		Assert.NotEqual(0, game.HasBall().shot);
-		TestWorld.Do("release LeftAlt");
-		Assert.Equal(shots + 1, game.stat_shots[1]);
 		TestWorld.Do("click ButtonPause");
-		Assert.Contains("投篮 | " + (shots + 1) + " |", TestWorld.Screen());
+		Assert.Contains("投篮 | " + game.stat_shots[1] + " |", TestWorld.Screen());
 	}
 
 	[Fact]

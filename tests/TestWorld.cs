@@ -7,7 +7,8 @@ using UnityEngine.StandIn;
 public static class TestWorld
 {
 	// A new world, as a new start of the game would have it: no objects, the given storage folder (else a fresh
-	// one), and no handler left on the game's static events by objects of an earlier test.
+	// one), no handler left on the game's static events by objects of an earlier test, and no outside call of an
+	// earlier test counted as shown by the host.
 	public static void Reset(string storageFolder = null)
 	{
 		Engine.Reset();

@@ -60,12 +60,14 @@ namespace UnityEngine
 			}
 		}
 
+		internal float TanHalfFov => (float)Math.Tan(fovValue * 0.5f * Mathf.Deg2Rad);
+
 		// Perspective ray from the camera through a screen point (pixels, origin bottom left).
 		public Ray ScreenPointToRay(Vector3 pos)
 		{
 			float nx = 2f * pos.x / Screen.width - 1f;
 			float ny = 2f * pos.y / Screen.height - 1f;
-			float tanHalf = (float)Math.Tan(fovValue * 0.5f * Mathf.Deg2Rad);
+			float tanHalf = TanHalfFov;
 			float aspect = (float)Screen.width / Screen.height;
 			var dir = new Vector3(nx * tanHalf * aspect, ny * tanHalf, 1f);
 			return new Ray(transform.position, transform.rotation * dir);
@@ -76,7 +78,7 @@ namespace UnityEngine
 		public Vector3 WorldToScreenPoint(Vector3 position)
 		{
 			Vector3 local = Quaternion.Inverse(transform.rotation) * (position - transform.position);
-			float tanHalf = (float)Math.Tan(fovValue * 0.5f * Mathf.Deg2Rad);
+			float tanHalf = TanHalfFov;
 			float aspect = (float)Screen.width / Screen.height;
 			return new Vector3((local.x / (local.z * tanHalf * aspect) + 1f) * 0.5f * Screen.width, (local.y / (local.z * tanHalf) + 1f) * 0.5f * Screen.height, local.z);
 		}
@@ -126,7 +128,7 @@ namespace UnityEngine
 		{
 			Transform t = camera.transform;
 			Vector3 f = t.forward, r = t.right, u = t.up, p = t.position;
-			float tanHalf = (float)Math.Tan(camera.fieldOfView * 0.5f * Mathf.Deg2Rad);
+			float tanHalf = camera.TanHalfFov;
 			float tanSide = tanHalf * Screen.width / Screen.height;
 			return new[] {
 				new Plane(Vector3.Cross(u, f - r * tanSide), p), new Plane(Vector3.Cross(f + r * tanSide, u), p),
