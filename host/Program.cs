@@ -111,20 +111,17 @@ public static class Host
 			Engine.RunSeconds(float.Parse(parts[1], System.Globalization.CultureInfo.InvariantCulture));
 			return null;
 		}
-		if (parts[0] == "press" || parts[0] == "release") {
+		if (parts[0] == "key" || parts[0] == "press" || parts[0] == "release") {
 			KeyCode key = (KeyCode)Enum.Parse(typeof(KeyCode), parts[1], true);
-			if (parts[0] == "press") {
-				InputDriver.Press(key);
-			} else {
+			if (parts[0] == "release") {
 				InputDriver.Release(key);
+			} else {
+				InputDriver.Press(key);
 			}
 			Engine.RunFrames(2);
-			return null;
-		}
-		if (parts[0] == "key") {
-			KeyCode key = (KeyCode)Enum.Parse(typeof(KeyCode), parts[1], true);
-			InputDriver.Press(key);
-			Engine.RunFrames(2);
+			if (parts[0] != "key") {
+				return null;
+			}
 			InputDriver.Release(key);
 		} else if (parts[0] == "touch") {
 			Touch(line.Trim().Substring(5).Trim());

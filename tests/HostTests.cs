@@ -63,13 +63,13 @@ public class HostTests
 		Game game = GameObject.Find("Game").GetComponent<Game>();
 		Assert.True(GameEngineSingleton<PlayerProfile>.Instance.autoRun);
 
-		Assert.True(RunUntil(() => game.kickoff == 3 && game.timer > 0.3f, 20));
+		Assert.True(TestWorld.RunUntil(() => game.kickoff == 3 && game.timer > 0.3f, 20));
 		TestWorld.Do("touch 700 300");
 		Assert.Equal((1, 0), (game.stat_passes[1], game.stat_passes[2]));
 
 		Camera camera = Camera.main;
 		Stick mate = null;
-		Assert.True(RunUntil(() => {
+		Assert.True(TestWorld.RunUntil(() => {
 			Stick holder = game.HasBall();
 			mate = holder == null || holder.team != Game.Team.Team1 || !game.isGameRunning ? null : Engine.SceneObjects().Select(g => g.GetComponent<Stick>())
 				.FirstOrDefault(s => s != null && s != holder && s.name.StartsWith("Stickman/Team1/") && OnScreen(camera.WorldToScreenPoint(s.transform.position)));
@@ -79,19 +79,11 @@ public class HostTests
 		TestWorld.Do("touch " + mate.name);
 		Assert.Equal(passes + 1, game.stat_passes[1]);
 
-		Assert.True(RunUntil(() => game.HasBall() != null && game.HasBall().team == Game.Team.Team1 && game.isGameRunning && game.HasBall().pos3d.x > 9, 120));
+		Assert.True(TestWorld.RunUntil(() => game.HasBall() != null && game.HasBall().team == Game.Team.Team1 && game.isGameRunning && game.HasBall().pos3d.x > 9, 120));
 		int shots = game.stat_shots[1];
 		TestWorld.Do("touch 1250 360");
 		Assert.Equal(shots + 1, game.stat_shots[1]);
 	}
 
 	static bool OnScreen(Vector3 point) => point.x > 0 && point.x < Screen.width && point.y > 0 && point.y < Screen.height;
-
-	static bool RunUntil(Func<bool> done, float seconds)
-	{
-		for (int frame = 0; frame < seconds * 60 && !done(); frame++) {
-			Engine.RunFrames(1);
-		}
-		return done();
-	}
 }

@@ -43,15 +43,6 @@ public class MatchTests : IDisposable
 		return Game;
 	}
 
-	static bool RunUntil(Func<bool> done, float seconds, Action everyFrame = null)
-	{
-		for (int frame = 0; frame < seconds * 60 && !done(); frame++) {
-			if (everyFrame != null) everyFrame();
-			Engine.RunFrames(1);
-		}
-		return done();
-	}
-
 	static void Hold(KeyCode key, int frames)
 	{
 		InputDriver.Press(key);
@@ -81,7 +72,7 @@ public class MatchTests : IDisposable
 		Game game = Match("QuickGame", pp => pp.playersTeam[0] = Game.Team.NotSet);
 		int goals = 0, throwins = 0, kickoffs = 0, lastGoal = 0, lastThrowin = 0, lastKickoff = 0;
 		bool fouled = false, freeThrow = false;
-		bool over = RunUntil(() => game.endMatch >= 3, 900, () => {
+		bool over = TestWorld.RunUntil(() => game.endMatch >= 3, 900, () => {
 			if (game.goal != 0 && lastGoal == 0) goals++;
 			if (game.throwin != 0 && lastThrowin == 0) throwins++;
 			if (game.kickoff != 0 && lastKickoff == 0) kickoffs++;
@@ -118,7 +109,7 @@ public class MatchTests : IDisposable
 		Game game = Match("QuickGame");
 		// The host's held keys: the shot key held to the top of the jump, then released; a direction held across
 		// a wait; a pass aimed with a held direction.
-		Assert.True(RunUntil(() => PlayerHasBall(game), 120));
+		Assert.True(TestWorld.RunUntil(() => PlayerHasBall(game), 120));
 		int shots = game.stat_shots[1];
 		FreeShot(game, Game.BASKETX - 6.8f);
 		TestWorld.Do("press LeftAlt");
@@ -127,7 +118,7 @@ public class MatchTests : IDisposable
 		TestWorld.Do("release LeftAlt");
 		Assert.Equal(shots + 1, game.stat_shots[1]);
 
-		Assert.True(RunUntil(() => PlayerHasBall(game), 60));
+		Assert.True(TestWorld.RunUntil(() => PlayerHasBall(game), 60));
 		Stick player = game.HasBall();
 		float x = player.pos3d.x;
 		TestWorld.Do("press RightArrow");
@@ -149,17 +140,17 @@ public class MatchTests : IDisposable
 	public void ShotClockGivesTheBallAwayWhenItRunsOut()
 	{
 		Game game = Match("QuickGame");
-		Assert.True(RunUntil(() => PlayerHasBall(game), 120));
+		Assert.True(TestWorld.RunUntil(() => PlayerHasBall(game), 120));
 		Assert.True(game.timeShot > 20);
 		game.timeShot = 0.2f;
-		Assert.True(RunUntil(() => game.throwin == (int)Game.Out.Throwin2, 4));
+		Assert.True(TestWorld.RunUntil(() => game.throwin == (int)Game.Out.Throwin2, 4));
 	}
 
 	[Fact]
 	public void PauseOpensTheMenuAndStopsTheClockUntilResume()
 	{
 		Game game = Match("QuickGame");
-		Assert.True(RunUntil(() => game.isGameRunning, 30));
+		Assert.True(TestWorld.RunUntil(() => game.isGameRunning, 30));
 		Hold(KeyCode.P, 1);
 		Assert.Same(Hud.menuPause, Menus.CurrentMenu);
 		float time = game.time;
@@ -184,22 +175,22 @@ public class MatchTests : IDisposable
 		Game game = Match("QuickGame");
 		RewardManager rewards = GameEngineSingleton<RewardManager>.Instance;
 		// The player scores a three-pointer (shoot held to the top of the jump) and a dunk, then the match ends.
-		Assert.True(RunUntil(() => PlayerHasBall(game), 120));
+		Assert.True(TestWorld.RunUntil(() => PlayerHasBall(game), 120));
 		FreeShot(game, Game.BASKETX - 6.8f);
 		InputDriver.Press(KeyCode.LeftAlt);
 		Engine.RunFrames(36);
 		InputDriver.Release(KeyCode.LeftAlt);
-		Assert.True(RunUntil(() => game.goal != 0, 3));
+		Assert.True(TestWorld.RunUntil(() => game.goal != 0, 3));
 		Assert.Equal(1, game.stat_3points[1]);
-		Assert.True(RunUntil(() => PlayerHasBall(game), 60));
+		Assert.True(TestWorld.RunUntil(() => PlayerHasBall(game), 60));
 		Stick dunker = FreeShot(game, Game.BASKETX - 2);
 		Hold(KeyCode.LeftAlt, 2);
 		Assert.NotEqual(0, dunker.dunk);
-		Assert.True(RunUntil(() => game.goal != 0, 5));
-		Assert.True(RunUntil(() => game.isGameRunning, 30));
+		Assert.True(TestWorld.RunUntil(() => game.goal != 0, 5));
+		Assert.True(TestWorld.RunUntil(() => game.isGameRunning, 30));
 		LastSecond(game);
 		game.stat_score[2] = 0;
-		Assert.True(RunUntil(() => game.endMatch >= 3, 20));
+		Assert.True(TestWorld.RunUntil(() => game.endMatch >= 3, 20));
 
 		Assert.Equal(Game.Team.Team1, game.won);
 		Assert.Equal(1, rewards.RewardCount(RewardConditionType.GamesPlayed));
@@ -235,7 +226,7 @@ public class MatchTests : IDisposable
 		shooter.doStand();
 		ball.reset(Game.BASKETX - 5, Game.BALLBESTSHOT_Y, 0);
 		ball.shotTo(1, 0);
-		Assert.True(RunUntil(() => game.goal != 0, 3));
+		Assert.True(TestWorld.RunUntil(() => game.goal != 0, 3));
 	}
 
 	[Fact]
@@ -248,11 +239,11 @@ public class MatchTests : IDisposable
 			pp.selectedTeam2 = season.teams[1];
 		});
 		SeasonManager seasons = GameEngineSingleton<SeasonManager>.Instance;
-		Assert.True(RunUntil(() => game.isGameRunning, 30));
+		Assert.True(TestWorld.RunUntil(() => game.isGameRunning, 30));
 		LastSecond(game);
 		game.stat_score[1] = 5;
 		game.stat_score[2] = 2;
-		Assert.True(RunUntil(() => game.endMatch >= 2, 10));
+		Assert.True(TestWorld.RunUntil(() => game.endMatch >= 2, 10));
 		Assert.Equal(1, seasons.loadSeasonTeamValue(season, season.teams[0], SeasonManager.StorageKey.SeasonGames));
 		Assert.Equal(1, seasons.loadSeasonTeamValue(season, season.teams[0], SeasonManager.StorageKey.SeasonWon));
 	}
@@ -299,7 +290,7 @@ public class MatchTests : IDisposable
 		Match("Tutorial");
 		string[] expected = { "欢迎", "奖励", "跳发球" };
 		foreach (string header in expected) {
-			Assert.True(RunUntil(() => Menus.CurrentMenu is DialogTutor, 10));
+			Assert.True(TestWorld.RunUntil(() => Menus.CurrentMenu is DialogTutor, 10));
 			DialogTutor dialog = (DialogTutor)Menus.CurrentMenu;
 			Assert.Equal(header, dialog.labelHeader.text);
 			Assert.True(Game.IsPause());
@@ -324,7 +315,7 @@ public class MatchTests : IDisposable
 	public void PartyModeCountsThePartyPlayersGoalsAndShowsTheRanking()
 	{
 		Game game = Match("Party", pp => pp.partyPlayer = pp.partyPlayers[1]);
-		Assert.True(RunUntil(() => game.HasBall() != null && game.HasBall().team == Game.Team.Team1 && game.isGameRunning, 120));
+		Assert.True(TestWorld.RunUntil(() => game.HasBall() != null && game.HasBall().team == Game.Team.Team1 && game.isGameRunning, 120));
 		game.shotPoints = 2;
 		ScoreNow(game);
 		Engine.RunFrames(2);
@@ -339,7 +330,7 @@ public class MatchTests : IDisposable
 		Game game = Match("QuickGame");
 		Ball ball = GameObject.Find("Ball").GetComponent<Ball>();
 		CameraMove camera = game.mainCamera.GetComponent<CameraMove>();
-		Assert.True(RunUntil(() => game.HasBall() != null && game.isGameRunning, 60));
+		Assert.True(TestWorld.RunUntil(() => game.HasBall() != null && game.isGameRunning, 60));
 		Assert.Same(ball.gameObject, camera.follow);
 		ScoreNow(game);
 		Assert.True(game.basket2.amplitude >= 2);
@@ -349,17 +340,17 @@ public class MatchTests : IDisposable
 		// After the final whistle the ball is free: thrown onto the rim, then against the board.
 		LastSecond(game);
 		game.stat_score[1]++;
-		Assert.True(RunUntil(() => game.end > 1 && game.timer > 1.5f, 10));
+		Assert.True(TestWorld.RunUntil(() => game.end > 1 && game.timer > 1.5f, 10));
 		Basket basket = game.basket2;
 		ball.reset(Game.BASKETX - 0.3f, 4.5f, 0);
 		ball.setAcceleration(0, -1, 0);
-		Assert.True(RunUntil(() => ball.hitRing, 1));
+		Assert.True(TestWorld.RunUntil(() => ball.hitRing, 1));
 		Assert.True(basket.amplitude > 0);
 		ball.reset(Game.BASKETX - 1.5f, 3.6f, 0);
 		ball.setAcceleration(15, 2, 0);
-		Assert.True(RunUntil(() => ball.accX < 0, 1));
+		Assert.True(TestWorld.RunUntil(() => ball.accX < 0, 1));
 
 		Bande bande = GameObject.Find("CourtObjects").transform.Find("Bande").GetComponent<Bande>();
-		Assert.True(RunUntil(() => bande.offsetY == 0.5f, 6));
+		Assert.True(TestWorld.RunUntil(() => bande.offsetY == 0.5f, 6));
 	}
 }

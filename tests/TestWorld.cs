@@ -54,6 +54,16 @@ public static class TestWorld
 		}
 	}
 
+	// Runs the player loop frame by frame until done (everyFrame before each frame), for at most that many seconds.
+	public static bool RunUntil(Func<bool> done, float seconds, Action everyFrame = null)
+	{
+		for (int frame = 0; frame < seconds * 60 && !done(); frame++) {
+			if (everyFrame != null) everyFrame();
+			Engine.RunFrames(1);
+		}
+		return done();
+	}
+
 	public static string Do(string line)
 	{
 		return Host.Execute(line);
