@@ -164,8 +164,8 @@ public static partial class LoadingScene
 		m.colorInactiveSettingsButton = new Color(0.5f, 0.5f, 0.5f, 1);
 		m.colorActiveSettingsButton = new Color(1, 1, 1, 1);
 		m.prefabDialog = dialog;
-		m.imageSoundOn = Btn("ButtonSoundOn", m.transform, "Sound on", () => m.OnAudioChanged(true)).image;
-		m.imageSoundOff = Btn("ButtonSoundOff", m.transform, "Sound off", () => m.OnAudioChanged(false)).image;
+		m.imageSoundOn = Btn("ButtonSoundOn", m.transform, "Sound on", () => m.OnAudioChanged(false)).image;
+		m.imageSoundOff = Btn("ButtonSoundOff", m.transform, "Sound off", () => m.OnAudioChanged(true)).image;
 		m.imageQualityLow = Btn("ButtonQualityLow", m.transform, "Low", () => m.OnQualityChanged(0)).image;
 		m.imageQualityMedium = Btn("ButtonQualityMedium", m.transform, "Medium", () => m.OnQualityChanged(1)).image;
 		m.imageQualityHigh = Btn("ButtonQualityHigh", m.transform, "High", () => m.OnQualityChanged(2)).image;

@@ -120,7 +120,7 @@ public class AndroidInteraction :MonoBehaviour {
 		if (www.error == null)
 			return www.text;
 		else
-			return www.error;
+			return null;
 	}
 
 	public void  ShowOpenScreenAd () {
@@ -330,7 +330,7 @@ public class AndroidInteraction :MonoBehaviour {
                 if (www != null && string.IsNullOrEmpty(www.error))
                 {
                     var m_Texture = www.texture;
-                    var spr = Sprite.Create(m_Texture, new Rect(0, 0, m_Texture.width, m_Texture.height), new Vector2(m_Texture.width, m_Texture.height));
+                    var spr = Sprite.Create(m_Texture, new Rect(0, 0, m_Texture.width, m_Texture.height), new Vector2(0.5f, 0.5f));
                     _icon.transform.GetComponent<UnityEngine.UI.Image>().sprite = spr;
                 }
                 else

@@ -466,7 +466,7 @@ public class Game : MonoBehaviour
 
         if (isSeason)
         {
-            if (pp.selectedGameModeDefinition.seasonDefinition.isSeason)
+            if (pp.selectedGameModeDefinition.seasonDefinition.isEM)
             {
                 GameEngineSingleton<GameEngineAnalytics>.Instance.LogEvent("Game Play", new Dictionary<string, object>() { { "Type", "Cup" } }, "Play", "Cup");
             }
@@ -2369,7 +2369,7 @@ public class Game : MonoBehaviour
                     {
                         p = UnityEngine.Random.Range(0, 2);
                     }
-                    if (addTeam_ == (int)Team.Team2)
+                    if (addTeam_ == (int)Team.Team2 && p < 5)
                     {
                         p += 5;
                     }
@@ -2828,7 +2828,7 @@ public class Game : MonoBehaviour
                             {
                                 int x = moves[i];
                                 int z = moves[i + 1];
-                                moves[i + 0] = (int)(Mathf.Cos(d) * x + Mathf.Sin(d) * z);
+                                moves[i + 0] = (int)(Mathf.Cos(d) * x - Mathf.Sin(d) * z);
                                 moves[i + 1] = (int)(Mathf.Sin(d) * x + Mathf.Cos(d) * z);
                             }
                         }
@@ -4172,7 +4172,7 @@ public class Game : MonoBehaviour
                     {
                         hasCtrl[i] = l;
                         t[i] = Team.NotSet;
-                        i++;
+                        break;
                     }
                 }
             }

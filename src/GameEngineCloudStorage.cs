@@ -133,6 +133,7 @@ public class GameEngineCloudStorage : GameEngineSingleton<GameEngineCloudStorage
             catch
             {
                 Debug.LogError("OnCloudStorageLoaded: Exception while trying to restore form cloud");
+                loaded = false;
             }
         }
         else

@@ -26,6 +26,10 @@ public class GameEngineVertexAmbientOcclusionMesh : MonoBehaviour
         }
         if (coloredMesh == originalMesh || newMesh || coloredMesh == null)
         {
+            if (coloredMesh != null && coloredMesh != originalMesh)
+            {
+                Object.DestroyImmediate(coloredMesh);
+            }
             coloredMesh = Object.Instantiate(originalMesh);
         }
 

@@ -180,7 +180,7 @@ public class Hud : MonoBehaviour
 		if (GameEngineSingleton<PlayerProfile>.Instance.selectedGameModeDefinition.
 recordingSupported && Game.recorder.RecordSize() > 60)
 		{
-			buttonRecord.gameObject.SetActive(value: false);
+			buttonRecord.gameObject.SetActive(value: true);
 		}
 		else
 		{

@@ -319,8 +319,6 @@ public class MenuEditTeams : Menu
 	{
 		GameEngineSingleton<GameEngineAudio>.Instance.Click(false);
 
-		GameEngineSingleton<GameEngineStorage>.Instance.Save();
-
 
 		// Back first leaves the logo capture panels; only a second press leaves the menu.
 		if (panelPhoto.gameObject.activeSelf || panelNoCam.gameObject.activeSelf)
@@ -332,6 +330,8 @@ public class MenuEditTeams : Menu
 			SaveSelection();
 			menuManager.ShowMenu(menuGameModeSelect, true);
 		}
+
+		GameEngineSingleton<GameEngineStorage>.Instance.Save();
 	}
 
 	public void OnChangeLogoClicked()
@@ -378,6 +378,7 @@ public class MenuEditTeams : Menu
 
 		RenderTexture.active = null;
 		byte[] bytes = tex.EncodeToPNG();
+		Destroy(tex);
 
 		// One logo file per team number; capturing again overwrites it.
 		File.WriteAllBytes(Application.persistentDataPath + "/logo_" + leftTeamSelected.no + ".png", bytes);

@@ -363,9 +363,9 @@ public class MenuGameModeSeason : Menu {
 
         BuildRoundTable(); 
         BuildKnockout();
-        // Once the season is finished there is no next match, so the left and right team panels
-        // are not filled.
-        if (!GameEngineSingleton<SeasonManager>.Instance.isSeasonFinished(selectedSeason)) {
+        // Once the season is finished, or while no opponent was found, there is no next match, so
+        // the left and right team panels are not filled.
+        if (!GameEngineSingleton<SeasonManager>.Instance.isSeasonFinished(selectedSeason) && GameEngineSingleton<PlayerProfile>.Instance.selectedTeam2 != null) {
             imageSeasonInfoTeamLeftLogo.sprite = GameEngineSingleton<PlayerProfile>.Instance.selectedTeam1.logo;
             imageSeasonInfoTeamRightLogo.sprite = GameEngineSingleton<PlayerProfile>.Instance.selectedTeam2.logo;
             labelSeasonInfoTeamLeftName.text = GameEngineSingleton<PlayerProfile>.Instance.selectedTeam1.nameTeam;

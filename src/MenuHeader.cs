@@ -164,9 +164,9 @@ public class MenuHeader : MonoBehaviour
 		
 		/// <summary>
 		/// Pulse timing loop: it waits for the start delay, then pulses for m_GoButtonPulseDuration
-		/// and pauses for m_GoButtonPauseDuration, forever. Progress is elapsed time multiplied by
-		/// the duration, so the curve reaches 1 at 1s only when the duration is 1. The scale it
-		/// computes is not applied to anything.
+		/// and pauses for m_GoButtonPauseDuration, forever. Progress is elapsed time divided by the
+		/// duration, so the curve runs from 0 to 1 over each pulse. The scale it computes is not
+		/// applied to anything.
 		/// </summary>
 		IEnumerator ButtonAnimation()
 		{
@@ -181,7 +181,7 @@ public class MenuHeader : MonoBehaviour
 					yield return new WaitForEndOfFrame();
 					
 					float timeElapsed = Time.timeSinceLevelLoad - pulseStartTime;					
-					float animationProgress = timeElapsed * m_GoButtonPulseDuration;				
+					float animationProgress = timeElapsed / m_GoButtonPulseDuration;				
 					float currentScale = m_GoButtonAnimation.Evaluate(animationProgress);
 					
 				} while (Time.timeSinceLevelLoad < pulseStartTime + m_GoButtonPulseDuration);

@@ -100,7 +100,7 @@ public class MenuOptions : Menu {
     /// <param name="muted">If set to <c>true</c> muted.</param>
     public void OnAudioChanged(bool muted) {
         GameEngineSingleton<GameEngineAudio>.Instance.Click();
-        GameEngineSingleton<GameEngineAudio>.Instance.muteAllAudio = !muted;
+        GameEngineSingleton<GameEngineAudio>.Instance.muteAllAudio = muted;
         UpdateOptions();
         // Music follows the mute flag as read back from the engine after the change, not the
         // argument.

@@ -244,9 +244,8 @@ public class NodeRewardItem : MonoBehaviour {
         if (AndroidInteraction.Instance.isshowcido) 
         {            
             AndroidInteraction.videoType = "video_reward";
-            // Added with += and cleared in OnVideoWatched, so each subscription should end in one
-            // credit.
-            rewardMenu.onADReward += OnVideoWatched;
+            // Replaces any earlier handler, so one reward credits only the row clicked last.
+            rewardMenu.onADReward = OnVideoWatched;
             GameEngineSingleton<GameEngineAudio>.Instance.StopBackgroundMusic();
             AndroidInteraction.Instance.ShowVideolAd();
         }

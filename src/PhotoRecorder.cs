@@ -74,10 +74,14 @@ public class PhotoRecorder : MonoBehaviour {
 
     /// <summary>
     /// Copies the current frame at the texture's actual size, which may differ from the requested
-    /// size.
+    /// size. Without a feed there is no photo (null).
     /// </summary>
     public Texture2D TakePhoto()
     {
+        if (webCameTexture == null)
+        {
+            return null;
+        }
         Texture2D photo = new Texture2D(webCameTexture.width, webCameTexture.height);
         photo.SetPixels32(webCameTexture.GetPixels32());
         photo.Apply();

@@ -246,6 +246,7 @@ public class RewardManager : GameEngineSingleton<RewardManager>
 		foreach( RewardCondition rewardCondition in rewardItem.conditions )
 		{
 			string str = string.Empty;
+			if( rewardText.Length > 0 ) rewardText += "\n";
 			
 			if( rewardCondition.valueRequired > 1 )
 			{
@@ -257,8 +258,6 @@ public class RewardManager : GameEngineSingleton<RewardManager>
 				str =GetRewardConditionTypeTextSingle( rewardCondition.rewardConditionType );
 				rewardText += str;
 			}
-			
-			return rewardText;
 		}
 		
 		return rewardText;
@@ -275,7 +274,7 @@ public class RewardManager : GameEngineSingleton<RewardManager>
 
 		foreach( RewardCondition rewardCondition in rewardItem.conditions )
 		{
-			progress = (100.0f / rewardCondition.valueRequired) * rewardCondition.valueCurrent;
+			progress += (100.0f / rewardCondition.valueRequired) * rewardCondition.valueCurrent / rewardItem.conditions.Length;
 		}
 
 		return progress;

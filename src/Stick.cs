@@ -210,6 +210,12 @@ public class Stick : MonoBehaviour {
 			colorVariant = profile.teamColors[1];
 		}
 
+		// A model built by an earlier call is replaced, not kept beside the new one.
+		if (animatedCharacter != null && animatedCharacter != animatedCharacterPlayer)
+		{
+			Destroy(animatedCharacter.gameObject);
+		}
+
 		if (value == Game.Role.Referee)
 		{
 			// Referees pick one of two models at random, so they ignore team and graveyard

@@ -53,11 +53,10 @@ public class Bande : MonoBehaviour {
 			}
 		}
 		else {
-			// Unscaled time keeps the wait going while the game is paused; it is fixed at 3 s, not
-			// timeBetweenScroll.
+			// Unscaled time keeps the wait going while the game is paused.
 			timeUntilScroll -= UnityEngine.Time.unscaledDeltaTime;
 			if (timeUntilScroll < 0) {
-				timeUntilScroll = 3;
+				timeUntilScroll = timeBetweenScroll;
 				scroll = true;
 			}
 		}

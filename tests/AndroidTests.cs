@@ -161,6 +161,6 @@ public class AndroidTests : IDisposable
 		} finally {
 			File.Delete(streaming);
 		}
-		Assert.Equal("Couldn't open file " + streaming, AndroidInteraction.ReadFileFromStreamingAsset(name));
+		Assert.Null(AndroidInteraction.ReadFileFromStreamingAsset(name));
 	}
 }

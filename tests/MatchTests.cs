@@ -268,7 +268,7 @@ public class MatchTests : IDisposable
 		Vector3 live = ball.position;
 		Recorder recorder = Game.recorder;
 
-		TestWorld.Do("Hud OnRecordClicked");
+		TestWorld.Do("click ButtonRecord");
 		Assert.Same(Hud.menuRecord, Menus.CurrentMenu);
 		Assert.True(Game.playbackModeActive && recorder.playbackMode && Game.IsPause());
 		Assert.True(recorder.PlaybackPosition() >= 55);

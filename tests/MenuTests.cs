@@ -134,7 +134,7 @@ public class MenuTests
 		TestWorld.Do("MenuHeader OnMenuOptions");
 		MenuOptions options = Assert.IsType<MenuOptions>(Manager.CurrentMenu);
 		Assert.Equal(options.colorActiveSettingsButton, options.imageQualityHigh.color);
-		TestWorld.Do("MenuOptions OnAudioChanged false");
+		TestWorld.Do("click ButtonSoundOff");
 		Assert.True(Audio.muteAllAudio && Audio.audioSourceBackground.mute);
 		Assert.Equal(options.colorActiveSettingsButton, options.imageSoundOff.color);
 		Assert.Equal(options.colorInactiveSettingsButton, options.imageSoundOn.color);
@@ -227,10 +227,14 @@ public class MenuTests
 		Assert.Contains("No video available", TestWorld.Screen());
 		TestWorld.Do("wait 1.5");
 		Assert.DoesNotContain("No video available", TestWorld.Screen());
+		// A video started on another row ends with no answer; the next row's reward credits that row alone.
+		Row("GameModeEditTeams").OnVideoWatchClicked();
+		AndroidInteraction.Instance.isshowcido = true;
 		row.OnVideoWatchClicked();
 		AndroidPlugin.AnswerVideoSuccess();
 		TestWorld.Do("wait 0.1");
 		Assert.Equal(1, Item("GameModeSeason").videosWatched);
+		Assert.Equal(0, Item("GameModeEditTeams").videosWatched);
 		Assert.Equal("还剩2 场视频", row.labelVideosLeft.text);
 	}
 
