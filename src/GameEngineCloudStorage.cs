@@ -52,6 +52,7 @@ public class GameEngineCloudStorage : GameEngineSingleton<GameEngineCloudStorage
                 if (!success)
                 {
                     Debug.LogWarning("OnCloudStorageLoaded: can't load data from cloud, invalid format");
+                    loaded = false;
                 }
                 else
                 {
