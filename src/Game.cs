@@ -856,7 +856,7 @@ public class Game : MonoBehaviour
             hasBall = -1;
             timer = 0;
             stick[hadBall].doFaint();
-            ball.setAcceleration(UnityEngine.Random.Range(-8.0f, 8.0f), MAXZ, UnityEngine.Random.Range(-8.0f, 8.0f));
+            ball.setAcceleration(UnityEngine.Random.Range(-8.0f, 8.0f), 10, UnityEngine.Random.Range(-8.0f, 8.0f));
         }
     }
 
@@ -1224,7 +1224,7 @@ public class Game : MonoBehaviour
                     this.touchEndNodeSpace = Vector3.zero;
                 }
             }
-            else if (pp.demo || (HasCtrl(hasBall) == false || timer > MAXZ))
+            else if (pp.demo || (HasCtrl(hasBall) == false || timer > 10))
             {
                 joypad.button1 = (freethrow != 0 ? 1 : -1);
             }
@@ -1728,7 +1728,7 @@ public class Game : MonoBehaviour
                             stick[hasBall].doRefThrowUp();
                             ball.setAcceleration(
                                 rnd(-5f, 5f),
-                                rnd(MAXZ, 15),
+                                rnd(10f, 15),
                                 rnd(-5f, 5f)
                             );
                         }
@@ -1760,7 +1760,7 @@ public class Game : MonoBehaviour
         {
             if (end != 0 && endMatch == 0)
             {
-                if (timer > (pp.demo ? MAXZ : ((float)59)) || (timer > 2 && joypad.ButtonPush(0, true)))
+                if (timer > (pp.demo ? 10f : ((float)59)) || (timer > 2 && joypad.ButtonPush(0, true)))
                 {
                     preparePeriod();
                     prepareKickoff();
@@ -2612,12 +2612,12 @@ public class Game : MonoBehaviour
                     if (defTeamMark)
                     {
                         training = Mathf.Clamp(training - 0.5f, 0, +0.5f);
-                        basex += training * BLOCKX * MAXZ * towards;
+                        basex += training * BLOCKX * 10 * towards;
                     }
                     else if (offTeamMark)
                     {
                         training = (0.5f - Mathf.Clamp(training, 0, +0.5f));
-                        basex -= training * BLOCKX * MAXZ * towards;
+                        basex -= training * BLOCKX * 10 * towards;
                     }
 
                     // basePosX reached?
@@ -3976,7 +3976,7 @@ public class Game : MonoBehaviour
         float distFromCenterZ = Mathf.Abs(z);
         float distFromCenterX = BASKETX - Mathf.Abs(x);
         float r = (distFromCenterZ < distFromCenterX) ? distFromCenterZ / distFromCenterX : distFromCenterX / distFromCenterZ;
-        r = 1.01f - Mathf.Abs(r) / MAXZ;
+        r = 1.01f - Mathf.Abs(r) / 10;
         r = Mathf.Clamp(r, 0.98f, 1.01f);
         d /= r;
         return d;
@@ -3997,8 +3997,8 @@ public class Game : MonoBehaviour
     public float distance(float x1, float z1, float x2, float z2)
     {
         int maxindex = distanceTableSize - 1;
-        int xd = (int)Mathf.Min(Mathf.Abs(x1 - x2) * MAXZ, (float)(distanceTableSize - 1));
-        int zd = (int)Mathf.Min(Mathf.Abs(z1 - z2) * MAXZ, (float)(distanceTableSize - 1));
+        int xd = (int)Mathf.Min(Mathf.Abs(x1 - x2) * 10, (float)(distanceTableSize - 1));
+        int zd = (int)Mathf.Min(Mathf.Abs(z1 - z2) * 10, (float)(distanceTableSize - 1));
         if (xd == maxindex)
         {
             zd = maxindex;
