@@ -1163,7 +1163,7 @@ public class Game : MonoBehaviour
         // start after foul
         if (foul != 0 && end == 0)
         {
-            if (timer > 0.25f && timer < DUNKHANGTIME)
+            if (timer > 0.25f && timer < 0.75f)
             {
                 timer += 0.5f;
                 PlayWhistle(Whistle.Intervention);
@@ -1184,9 +1184,9 @@ public class Game : MonoBehaviour
             {
                 timer = rnd(0f, 0.5f);
             }
-            if (timer >= 1.0f && timer < BLOCKZ)
+            if (timer >= 1.0f && timer < 1.5f)
             {
-                timer = BLOCKZ;
+                timer = 1.5f;
                 start = 1;
                 joypad.ButtonReset(0, true);
                 PlayWhistle(Whistle.KickOff);
@@ -1804,9 +1804,9 @@ public class Game : MonoBehaviour
                         {
                             stick[i].life = 0;
                             stick[i].runTo.Set(
-                                Mathf.Sin(stick[i].KI) * BLOCKX * DUNKHANGTIME,
+                                Mathf.Sin(stick[i].KI) * BLOCKX * 0.75f,
                                 0,
-                                -BLOCKZ + Mathf.Sin(stick[i].KI * 1.2f) * BLOCKZ * DUNKHANGTIME
+                                -BLOCKZ + Mathf.Sin(stick[i].KI * 1.2f) * BLOCKZ * 0.75f
                             );
                         }
                         if (CCRANDOM_0_1() < 0.035f)
@@ -2339,10 +2339,10 @@ public class Game : MonoBehaviour
                         timer = 0;
                     }
                 }
-                if (start == 1 && this.kickoff == 2 && timer > HEAD_R)
+                if (start == 1 && this.kickoff == 2 && timer > 0.3f)
                 {
                     referee[0].holdingBall = false;
-                    ball.setAcceleration(0, (HALFX + CCRANDOM_0_1() * (1.0f)), 0);
+                    ball.setAcceleration(0, (14.0f + CCRANDOM_0_1() * (1.0f)), 0);
                     ball.setKickOffRotation();
                     kickoff++;
                     timer = 0;
@@ -2500,7 +2500,7 @@ public class Game : MonoBehaviour
                 stick[hasBall].doShot(false);
                 if (!setCtrl || pp.autoRun)
                 {
-                    shotDelay = CCRANDOM_MINUS1_1() * (BLOCKZ - pref_offense[addTeam_]) * (0.10f + (3 - pp.level) * 0.05f);
+                    shotDelay = CCRANDOM_MINUS1_1() * (1.5f - pref_offense[addTeam_]) * (0.10f + (3 - pp.level) * 0.05f);
                 }
             }
             else if (stick[hasBall].shot != 0)
@@ -2679,7 +2679,7 @@ public class Game : MonoBehaviour
 
             float distBackBasket = distToBasket(hasBall);
 
-            bool forceShot = (CCRANDOM_0_1() <= pref_offense[addTeam_] * DUNKHANGTIME);
+            bool forceShot = (CCRANDOM_0_1() <= pref_offense[addTeam_] * 0.75f);
             bool forcedShot = CCRANDOM_0_1() <= ((distBackBasket < BLOCKX * 3 || forceShot) ? 0.5f : 0.2f) && Mathf.Abs(ball.x) < 12.84f;
             bool force3Point = CCRANDOM_0_1() <= 0.5f && distBackBasket > DIST3POINTER && distBackBasket < DIST3POINTER + BLOCKX;
             bool forcePass = CCRANDOM_0_1() <= 0.2f;
@@ -2721,7 +2721,7 @@ public class Game : MonoBehaviour
             }
 
             bool outIsThere = false;
-            if (timeBall > DUNKHANGTIME - pp.level * 0.1f && runposx < 0)
+            if (timeBall > 0.75f - pp.level * 0.1f && runposx < 0)
             {
                 for (int i = addDef; i < (addDef + 5); i++)
                 {
@@ -2754,13 +2754,13 @@ public class Game : MonoBehaviour
                 }
                 else if (evalRun <= 0 && force3Point && !itis)
                 {
-                    evalRun = BASKETNET_DY - pp.level * 0.1f;
+                    evalRun = 0.6f - pp.level * 0.1f;
                 }
                 else
                 {
                     if (evalRun <= 0 && forcedShot && distBackBasket < (forceShot ? (DIST3POINTER + BLOCKX) : (BLOCKX * 3)))
                     {
-                        if (!itis && timeShot > 12 && CCRANDOM_0_1() >= pref_offense[addTeam_] * DUNKHANGTIME)
+                        if (!itis && timeShot > 12 && CCRANDOM_0_1() >= pref_offense[addTeam_] * 0.75f)
                         {
                             doPass = PASS_;
                         }
@@ -2914,7 +2914,7 @@ public class Game : MonoBehaviour
                                 }
                                 else if (pp.level == 2)
                                 {
-                                    tdz *= DUNKHANGTIME;
+                                    tdz *= 0.75f;
                                 }
                             }
                             stick[hasBall].runTo.Set(stick[hasBall].pos3d.x + moves[bestMove + 0] * towards * BLOCKX * 0.05f, 0, stick[hasBall].pos3d.z + moves[bestMove + 1] * BLOCKZ * 0.05f + tdz);
@@ -3060,7 +3060,7 @@ public class Game : MonoBehaviour
             }
             if (!(setCtrl && !pp.autoRun))
             {
-                shotDelay = CCRANDOM_MINUS1_1() * (BLOCKZ - pref_offense[addTeam_]) * (0.20f + (3 - pp.level) * 0.05f);
+                shotDelay = CCRANDOM_MINUS1_1() * (1.5f - pref_offense[addTeam_]) * (0.20f + (3 - pp.level) * 0.05f);
             }
         }
 
@@ -3211,7 +3211,7 @@ public class Game : MonoBehaviour
             }
 
             stick[hasBall].doPass();
-            float timeExtend = Mathf.Min(DUNKHANGTIME, ((joypad.buttonPressTime / 0.666f) * DUNKHANGTIME));
+            float timeExtend = Mathf.Min(0.75f, ((joypad.buttonPressTime / 0.666f) * 0.75f));
             if (p != -1)
             {
                 float dz = dist2Sticks(hasBall, p);
@@ -3220,7 +3220,7 @@ public class Game : MonoBehaviour
                 float nhigh = 0.4f + pref_offense[addTeam_] * 0.5f;
                 if (b > nhigh)
                     b = nhigh;
-                float diffprio = BLOCKZ - pref_offense[addTeam_];
+                float diffprio = 1.5f - pref_offense[addTeam_];
                 if (setCtrl && !pp.autoRun)
                 {
                     diffprio = 0.5f;
@@ -3469,7 +3469,7 @@ public class Game : MonoBehaviour
 
         bool humanCtrl = HasCtrl(d);
 
-        float[] evalDefLevel = { HEAD_R, 0.2f, 0.15f, 0.1f };
+        float[] evalDefLevel = { 0.3f, 0.2f, 0.15f, 0.1f };
         if (d != -1 && stick[d].timerDefend > evalDefLevel[pp.level] && !humanCtrl)
         {
             stick[d].timerDefend -= evalDefLevel[pp.level];
@@ -3527,7 +3527,7 @@ public class Game : MonoBehaviour
         }
 
         float db = distToBall(d);
-        float[] evalIntLevel = { 1.0f, 0.8f, BASKETNET_DY, 0.4f };
+        float[] evalIntLevel = { 1.0f, 0.8f, 0.6f, 0.4f };
         float[] orignLevel = { 1.0f, 0.7f, 0.45f, 0.2f };
 
         bool doSteal = (stick[hasBall].shot == 0 && stick[hasBall].dunk == 0 && stick[d].defend && (force || stick[d].interceptCnt > evalIntLevel[pp.level]));
@@ -3703,7 +3703,7 @@ public class Game : MonoBehaviour
             }
             else
             {
-                chearleader[i].pos3d.Set(BLOCKX * (-0.8f + x2 * 0.8f + CCRANDOM_MINUS1_1() * 0.02f), 0, BLOCKZ * (BLOCKZ + CCRANDOM_MINUS1_1() * 0.03f));
+                chearleader[i].pos3d.Set(BLOCKX * (-0.8f + x2 * 0.8f + CCRANDOM_MINUS1_1() * 0.02f), 0, BLOCKZ * (1.5f + CCRANDOM_MINUS1_1() * 0.03f));
             }
             chearleader[i].runTo = chearleader[i].pos3d;
         }
