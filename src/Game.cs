@@ -505,7 +505,7 @@ public class Game : MonoBehaviour
             pp.level = 1;
         }
 
-        GameObject Locations = (GameObject)GameObject.Find("Locations");
+        GameObject Locations = GameObject.Find("Locations");
         Location[] locs = Locations.transform.GetComponentsInChildren<Location>(true);
         Transform trans = null;
         foreach (Location c in locs)
@@ -650,7 +650,7 @@ public class Game : MonoBehaviour
         stat_dunk = new int[3];
 
         intro = 1;
-        timeStep = (float)48.0 / period_length[pp.time];
+        timeStep = 48f / period_length[pp.time];
         InitDistanceTable();
         preparePeriod();
         prepareKickoff();
@@ -1760,7 +1760,7 @@ public class Game : MonoBehaviour
         {
             if (end != 0 && endMatch == 0)
             {
-                if (timer > (pp.demo ? 10f : ((float)59)) || (timer > 2 && joypad.ButtonPush(0, true)))
+                if (timer > (pp.demo ? 10f : 59f) || (timer > 2 && joypad.ButtonPush(0, true)))
                 {
                     preparePeriod();
                     prepareKickoff();
@@ -3997,8 +3997,8 @@ public class Game : MonoBehaviour
     public float distance(float x1, float z1, float x2, float z2)
     {
         int maxindex = distanceTableSize - 1;
-        int xd = (int)Mathf.Min(Mathf.Abs(x1 - x2) * 10, (float)(distanceTableSize - 1));
-        int zd = (int)Mathf.Min(Mathf.Abs(z1 - z2) * 10, (float)(distanceTableSize - 1));
+        int xd = (int)Mathf.Min(Mathf.Abs(x1 - x2) * 10, maxindex);
+        int zd = (int)Mathf.Min(Mathf.Abs(z1 - z2) * 10, maxindex);
         if (xd == maxindex)
         {
             zd = maxindex;
