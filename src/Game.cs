@@ -3122,8 +3122,7 @@ public class Game : MonoBehaviour
                 PlayRecordableAudioClip(this.audioClipCrowdExcite, Vector3.zero, 1);
             }
 
-            int p = -1;
-            getBall = p;
+            getBall = -1;
             hadBall = hasBall;
             hasBall = -1;
         }
@@ -3903,9 +3902,7 @@ public class Game : MonoBehaviour
     {
         get
         {
-            float result = deltaTime * 60;
-
-            return result;
+            return deltaTime * 60;
         }
     }
 
@@ -3913,9 +3910,7 @@ public class Game : MonoBehaviour
     {
         get
         {
-            float result = Time.deltaTime;
-
-            return result;
+            return Time.deltaTime;
         }
     }
 
@@ -4255,10 +4250,8 @@ public class Game : MonoBehaviour
     public static float angleDiff(Stick stick, float point1x, float point1y, float point2x,
    float point2y)
     {
-        float angle1 = Vector2.Angle(new Vector2(point1x - stick.pos3d.x, point1y - stick.pos3d.z),
+        return Vector2.Angle(new Vector2(point1x - stick.pos3d.x, point1y - stick.pos3d.z),
             new Vector2(point2x - stick.pos3d.x, point2y - stick.pos3d.z));
-
-        return angle1;
     }
 
     public static float angle(Stick stick, float x, float z)
