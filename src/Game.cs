@@ -2167,18 +2167,18 @@ public class Game : MonoBehaviour
         userDir.Normalize();
 
         float startd = 0.5f * BLOCKX;
-        float addToResult = BLOCKX * 0.02f;
-        float augend0 = BLOCKX * 0.2f;
-        float augend1 = BLOCKX * 0.5f;
+        float stepd = BLOCKX * 0.02f;
+        float allowed0 = BLOCKX * 0.2f;
+        float allowed1 = BLOCKX * 0.5f;
         for (int curve = 0; curve < 2; curve++)
         {
             float tx = this.stick[who].pos3d.x;
             float tz = this.stick[who].pos3d.z;
             for (int j = 1; j < 10; j++)
             {
-                tx += userDir.x * (startd + j * addToResult);
-                tz += userDir.y * (startd + j * addToResult);
-                float allowed = curve == 0 ? (augend0 + augend0 * j) : (augend1 * j);
+                tx += userDir.x * (startd + j * stepd);
+                tz += userDir.y * (startd + j * stepd);
+                float allowed = curve == 0 ? (allowed0 + allowed0 * j) : (allowed1 * j);
                 float mind = 9999;
                 int addTeam = this.stick[who].team == Team.Team1 ? 0 : 5;
                 for (int ap = addTeam; ap < 5 + addTeam; ap++)
@@ -2606,18 +2606,18 @@ public class Game : MonoBehaviour
                     float basez = defTeamMark ? stick[who].basePosDef.z : stick[who].basePosOff.z;
 
                     // get basePosX
-                    float training = Mathf.Abs((HALFX + ball.x * towards) / (HALFX * 2));
+                    float progress = Mathf.Abs((HALFX + ball.x * towards) / (HALFX * 2));
                     float prand = CCRANDOM_0_1() * BLOCKX * towards;
                     basex -= prand;
                     if (defTeamMark)
                     {
-                        training = Mathf.Clamp(training - 0.5f, 0, +0.5f);
-                        basex += training * BLOCKX * 10 * towards;
+                        progress = Mathf.Clamp(progress - 0.5f, 0, +0.5f);
+                        basex += progress * BLOCKX * 10 * towards;
                     }
                     else if (offTeamMark)
                     {
-                        training = (0.5f - Mathf.Clamp(training, 0, +0.5f));
-                        basex -= training * BLOCKX * 10 * towards;
+                        progress = (0.5f - Mathf.Clamp(progress, 0, +0.5f));
+                        basex -= progress * BLOCKX * 10 * towards;
                     }
 
                     // basePosX reached?
@@ -3527,10 +3527,10 @@ public class Game : MonoBehaviour
 
         float db = distToBall(d);
         float[] evalIntLevel = { 1.0f, 0.8f, 0.6f, 0.4f };
-        float[] orignLevel = { 1.0f, 0.7f, 0.45f, 0.2f };
+        float[] evalBlockLevel = { 1.0f, 0.7f, 0.45f, 0.2f };
 
         bool doSteal = (stick[hasBall].shot == 0 && stick[hasBall].dunk == 0 && stick[d].defend && (force || stick[d].interceptCnt > evalIntLevel[pp.level]));
-        bool doBlock = (stick[hasBall].shot > 0 && stick[hasBall].timer > 0.1f && (force || stick[d].interceptCnt > orignLevel[pp.level]));
+        bool doBlock = (stick[hasBall].shot > 0 && stick[hasBall].timer > 0.1f && (force || stick[d].interceptCnt > evalBlockLevel[pp.level]));
 
         if (doBlock || doSteal)
         {
@@ -3648,10 +3648,10 @@ public class Game : MonoBehaviour
                     else
                     {
                         stat_block[(int)stick[who].team]++;
-                        int benched = (hasBall != -1 ? hasBall : hadBall);
-                        if (benched != -1)
+                        int blocked = (hasBall != -1 ? hasBall : hadBall);
+                        if (blocked != -1)
                         {
-                            stick[benched].doFaint();
+                            stick[blocked].doFaint();
                         }
                         getBall = -1;
                         hasBall = who;
