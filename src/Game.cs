@@ -2017,12 +2017,12 @@ public class Game : MonoBehaviour
         if (isTutor)
         {
             goal = 0;
-            out_ = 20;
+            out_ = (int)Out.Throwin1;
             this.outPos = new Vector3(BLOCKX, 0, (outPos.z < 0) ? -HALFZ : HALFZ);
         }
 
         // fix on ground
-        if (out_ == 20 || out_ == 21)
+        if (out_ == (int)Out.Throwin1 || out_ == (int)Out.Throwin2)
         {
             if (Mathf.Abs(outPos.z) < 3.9f)
             {
@@ -2035,13 +2035,13 @@ public class Game : MonoBehaviour
         if (outPos.x > HALFX) outPos.x = HALFX;
         if (outPos.x < -HALFX) outPos.x = -HALFX;
 
-        if (out_ == 1)
+        if (out_ == (int)Out.Goalkick1)
         {
-            out_ = 20;
+            out_ = (int)Out.Throwin1;
         }
-        if (out_ == 2)
+        if (out_ == (int)Out.Goalkick2)
         {
-            out_ = 21;
+            out_ = (int)Out.Throwin2;
         }
 
         for (int i = 0; i < sticks; i++)
