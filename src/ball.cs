@@ -451,13 +451,13 @@ public class Ball : MonoBehaviour {
 	public void OnPlayback(bool playbackMode)
 	{
 		if (playbackMode) {
-			playbackTrailWasEnabled = ((Renderer)GetComponent<TrailRenderer>()).enabled;
+			playbackTrailWasEnabled = GetComponent<TrailRenderer>().enabled;
 			playbackWasKinematic = GetComponent<Rigidbody>().isKinematic;
 
-			((Renderer)GetComponent<TrailRenderer>()).enabled = false;
+			GetComponent<TrailRenderer>().enabled = false;
 			GetComponent<Rigidbody>().isKinematic = true;
 		} else {
-			((Renderer)GetComponent<TrailRenderer>()).enabled = playbackTrailWasEnabled;
+			GetComponent<TrailRenderer>().enabled = playbackTrailWasEnabled;
 			GetComponent<Rigidbody>().isKinematic = playbackWasKinematic;
 		}
 	}
