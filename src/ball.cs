@@ -112,8 +112,8 @@ public class Ball : MonoBehaviour {
 	/// goal flag is cleared here.
 	/// </summary>
 	public void reset(float posX, float posY, float posZ) {
-		if (posY < 0.22f) {
-			posY = 0.22f;
+		if (posY < Game.BALL_R) {
+			posY = Game.BALL_R;
 		}
 		flyTime = 0;
 		hitRing = false;
@@ -162,7 +162,7 @@ public class Ball : MonoBehaviour {
 	/// random aim error and the extra upward speed.
 	/// </summary>
 	public void shotTo(int dirBasket, float miss) {
-		float basketGoalX = 12.4f * dirBasket;
+		float basketGoalX = Game.BASKETX * dirBasket;
 		float basketGoalZ = 0;
 		dir = new Vector3(basketGoalX - x, 0, basketGoalZ - z);
 		float missFactor = 1.55555f;
@@ -236,7 +236,7 @@ public class Ball : MonoBehaviour {
 
 	public void dunkIntoRing() {
 		// Snaps the ball onto the nearer ring centre and drives it straight down.
-		x = x < 0 ? -12.4f : 12.4f;
+		x = x < 0 ? -Game.BASKETX : Game.BASKETX;
 		y = 3.54f;
 		z = 0;
 
@@ -298,14 +298,14 @@ public class Ball : MonoBehaviour {
 			}
 			
 			// is the ball over the ring
-			var distanceToRing = new Vector2(Mathf.Abs(x) - 12.4f, z).magnitude;
-			var isBallOverRing = distanceToRing < 0.37f;
-			if ((isBallOverRing && y > 3.1f) || dunking) {
+			var distanceToRing = new Vector2(Mathf.Abs(x) - Game.BASKETX, z).magnitude;
+			var isBallOverRing = distanceToRing < Game.BASKETRING_R;
+			if ((isBallOverRing && y > Game.BASKETY) || dunking) {
 				wasOverRing = true;
 			}
 
 			// is the ball just below the ring
-			var wasNearGoal = y > 2.5f && y < 3.1f;
+			var wasNearGoal = y > 2.5f && y < Game.BASKETY;
 
 			// is rolling down in right direction
 			if (isShotOnGoal || dunking) {
@@ -327,7 +327,7 @@ public class Ball : MonoBehaviour {
 							// visibly drops through the net.
 							rigid.velocity = Vector3.Lerp(rigid.velocity, new Vector3(0, -3, 0), 0.9f);
 
-							transform.position = Vector3.Lerp(transform.position, new Vector3(x < 0 ? -12.4f : 12.4f, transform.position.y, 0), 0.25f);
+							transform.position = Vector3.Lerp(transform.position, new Vector3(x < 0 ? -Game.BASKETX : Game.BASKETX, transform.position.y, 0), 0.25f);
 							if (x > 0) {
 								game.basket2.MoveNet();
 							}
