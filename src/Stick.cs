@@ -395,12 +395,12 @@ public class Stick : MonoBehaviour {
 	/// </summary>
 	public void Player()
 	{
-		pos3d.x = Mathf.Clamp(pos3d.x, -19.0f, 19.0f);
-		runTo.x = Mathf.Clamp(runTo.x, -19.0f, 19.0f);
+		pos3d.x = Mathf.Clamp(pos3d.x, -Game.MAXX, Game.MAXX);
+		runTo.x = Mathf.Clamp(runTo.x, -Game.MAXX, Game.MAXX);
 		if (game.start != 0 && game.end == 0)
 		{
-			pos3d.z = Mathf.Clamp(pos3d.z, -10.0f, 10.0f);
-			runTo.z = Mathf.Clamp(runTo.z, -10.0f, 10.0f);
+			pos3d.z = Mathf.Clamp(pos3d.z, -Game.MAXZ, Game.MAXZ);
+			runTo.z = Mathf.Clamp(runTo.z, -Game.MAXZ, Game.MAXZ);
 		}
 
 		SetBodyColliderActive(false);
@@ -516,19 +516,19 @@ public class Stick : MonoBehaviour {
 		if (game.throwin != 0 && holdingBall)
 		{
 			// check which edge of the field we are moving to
-			if (pos3d.x <= -14.0f)
+			if (pos3d.x <= -Game.HALFX)
 			{
 				rot3d = 0.0f;
 			}
-			else if (pos3d.x >= 14.0f)
+			else if (pos3d.x >= Game.HALFX)
 			{
 				rot3d = 180.0f;
 			}
-			else if (pos3d.z >= 7.5f)
+			else if (pos3d.z >= Game.HALFZ)
 			{
 				rot3d = 90.0f;
 			}
-			else if (pos3d.z <= -7.5f)
+			else if (pos3d.z <= -Game.HALFZ)
 			{
 				rot3d = -90.0f;
 			}
@@ -1710,7 +1710,7 @@ public class Stick : MonoBehaviour {
 		{
 			trip = 2;
 			/* slide forward */
-			runTo = new Vector3(pos3d.x - runDir.x * 1.55555f, 0.0f, pos3d.z - runDir.y * 1.5f);
+			runTo = new Vector3(pos3d.x - runDir.x * Game.BLOCKX, 0.0f, pos3d.z - runDir.y * Game.BLOCKZ);
 			runDir.Set(runTo.x - pos3d.x, runTo.z - pos3d.z);
 			runDir.Normalize();
 		}
