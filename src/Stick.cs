@@ -498,7 +498,7 @@ public class Stick : MonoBehaviour {
 		if (shot != 0)
 		{
 			// 12.4 is the x used as the basket position for facing; Team1 shoots toward +x.
-			lookAt.Set(team == Game.Team.Team1 ? 12.4f : -12.4f, 0.0f, 0.0f);
+			lookAt.Set(team == Game.Team.Team1 ? Game.BASKETX : -Game.BASKETX, 0.0f, 0.0f);
 		}
 		else if (dance != 0)
 		{
@@ -510,7 +510,7 @@ public class Stick : MonoBehaviour {
 		}
 		else if (game.freethrow != 0)
 		{
-			lookAt.Set(game.freethrow == 1 ? 12.4f : -12.4f, 0.0f, 0.0f);
+			lookAt.Set(game.freethrow == 1 ? Game.BASKETX : -Game.BASKETX, 0.0f, 0.0f);
 		}
 
 		if (game.throwin != 0 && holdingBall)
@@ -806,7 +806,7 @@ public class Stick : MonoBehaviour {
 		var dist = new float[3] {
 			animatedCharacter.transformLeftFoot.position.y,
 			animatedCharacter.transformRightFoot.position.y,
-			animatedCharacter.bodyHead.position.y - 0.3f };
+			animatedCharacter.bodyHead.position.y - Game.HEAD_R };
 		// difY is how far the lowest of feet/head is from 0.1 above the floor. Adding half of it
 		// each frame eases the body back to ground contact after jumps.
 		var difY = -Mathf.Min(dist) + 0.1f;
@@ -1174,7 +1174,7 @@ public class Stick : MonoBehaviour {
 					rv.Normalize();
 					// The hang point is 0.37 from the ring centre, on the side the player
 					// approached from.
-					dunkHangPos = new Vector3(basket.ring.position.x + rv.x * 0.37f, 3.1f, basket.ring.position.z + rv.y * 0.37f);
+					dunkHangPos = new Vector3(basket.ring.position.x + rv.x * Game.BASKETRING_R, Game.BASKETY, basket.ring.position.z + rv.y * Game.BASKETRING_R);
 					game.audioSourceSlomo.Stop();
 				}
 				if(dunkHangOnBasket > 0.0f)
@@ -1339,7 +1339,7 @@ public class Stick : MonoBehaviour {
 				var lhPos = animatedCharacter.transformRightHand.position;
 
 				{
-					float reduce = (0.44f - ball.fixedPos.y) * 0.7f;
+					float reduce = (Game.BALLD - ball.fixedPos.y) * 0.7f;
 					if (reduce < 0.0f || run == 0 || dribbleAnimation == 0)
 					{
 						reduce = 0.0f;
@@ -1353,7 +1353,7 @@ public class Stick : MonoBehaviour {
 
 				ball.fixedPos = Vector3.Lerp(ball.transform.position, lhPos, run == 0 ? 0.5f : 0.9f);
 
-				float amp = 0.44f * (run == 0 ? 1.3f : 1.6f);
+				float amp = Game.BALLD * (run == 0 ? 1.3f : 1.6f);
 				float h = Mathf.Cos(timerDribble + 0.1f) * amp + 0.176f;
 
 				var bla = animatedCharacter.transformRightHand.position.y - 0.264f;
@@ -1370,7 +1370,7 @@ public class Stick : MonoBehaviour {
 
 				// The bounce sound plays once per cycle, at the first frame the ball is below 0.22
 				// in release phase. Adding π jumps to the upward half.
-				if (dribbleState == 2 && h < 0.22f)
+				if (dribbleState == 2 && h < Game.BALL_R)
 				{
 					Game.PlayRecordableAudioClip(
 						game.isGraveyard ? ball.audioClipBallBounceGraveyard : ball.audioClipBallBounce,
