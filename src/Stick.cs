@@ -1109,7 +1109,7 @@ public class Stick : MonoBehaviour {
 				// The dances cycle 1 through 4. doStand clears dance first, so doDance does not
 				// return early.
 				int nb = dance + 1;
-				if (nb > 4)
+				if (nb > Game.DANCEANIMATIONS)
 					nb = 1;
 
 				doStand();
@@ -1215,7 +1215,7 @@ public class Stick : MonoBehaviour {
 
 			if (timer <= 0.9f)
 			{
-				float th = ((timer - 0.0f) / 1.0f) * Mathf.PI; /* !<! als magic value!! nicht 0.5 sondern die dauer der sprungkurve!!*/
+				float th = ((timer - 0.0f) / Game.DUNKFLYTIME) * Mathf.PI; /* !<! als magic value!! nicht 0.5 sondern die dauer der sprungkurve!!*/
 				float lx = 2.73f;  /* !<! als magic value!!*/
 				if (!hang)
 				{
@@ -1826,7 +1826,7 @@ public class Stick : MonoBehaviour {
 
 		dunkAnim = selectedDunk.animationClip.name.ToString();
 
-		dunkHangOnBasket = selectedDunk.hangOnBasket ? 0.75f : 0.0f;
+		dunkHangOnBasket = selectedDunk.hangOnBasket ? Game.DUNKHANGTIME : 0.0f;
 
 		SetAnimationState(AnimationState.Dunk, d);
 
