@@ -1336,7 +1336,7 @@ public class Stick : MonoBehaviour {
 
 				timerDribble += (Mathf.PI / (curAnimLen * 60.0f));
 
-				var lhPos = animatedCharacter.transformRightHand.position;
+				var handPos = animatedCharacter.transformRightHand.position;
 
 				{
 					float reduce = (Game.BALLD - ball.fixedPos.y) * 0.7f;
@@ -1347,20 +1347,20 @@ public class Stick : MonoBehaviour {
 
 					// When running with the ball held low, the ball is pushed further ahead of the
 					// hand so it stays in front of the feet.
-					lhPos.x += runDir.x * (0.132f + reduce);
-					lhPos.z += runDir.y * (0.132f + reduce);
+					handPos.x += runDir.x * (0.132f + reduce);
+					handPos.z += runDir.y * (0.132f + reduce);
 				}
 
-				ball.fixedPos = Vector3.Lerp(ball.transform.position, lhPos, run == 0 ? 0.5f : 0.9f);
+				ball.fixedPos = Vector3.Lerp(ball.transform.position, handPos, run == 0 ? 0.5f : 0.9f);
 
 				float amp = Game.BALLD * (run == 0 ? 1.3f : 1.6f);
 				float h = Mathf.Cos(timerDribble + 0.1f) * amp + 0.176f;
 
-				var bla = animatedCharacter.transformRightHand.position.y - 0.264f;
+				var maxHeight = animatedCharacter.transformRightHand.position.y - 0.264f;
 
-				if (h > bla)
+				if (h > maxHeight)
 				{
-					h = bla;
+					h = maxHeight;
 					ball.fixedPosRotateSpeed = 0.75f;
 				}
 				else
