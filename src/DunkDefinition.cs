@@ -8,8 +8,7 @@ public class DunkDefinition : RewardItem
 	{
 		get
 		{
-			int count = GameEngineSingleton<GameEngineStorage>.Instance.plist.getInt (name+"Count", 0);
-			return count;
+			return GameEngineSingleton<GameEngineStorage>.Instance.plist.getInt (name+"Count", 0);
 		}
 		set
 		{

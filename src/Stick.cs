@@ -1430,12 +1430,9 @@ public class Stick : MonoBehaviour {
 	public bool canRun()
 	{
 		bool isInterceptive = true;
-		bool res
-			= faint == 0 && standup == 0 && chearJump == 0 && kickoffJump == 0 && blockJump == 0 && trip == 0 && pass == 0 &&
+		return faint == 0 && standup == 0 && chearJump == 0 && kickoffJump == 0 && blockJump == 0 && trip == 0 && pass == 0 &&
 			shot == 0 && dunk == 0 && steal == 0 && receive == 0 && jump == 0 &&
 			active == isInterceptive;
-
-		return res;
 	}
 	public void doStand()
 	{
