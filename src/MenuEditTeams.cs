@@ -268,9 +268,9 @@ public class MenuEditTeams : Menu
 		}
 		else
 		{
-			var would = transform.GetComponent<PanelEditTeamNode>();
+			var teamNode = transform.GetComponent<PanelEditTeamNode>();
 
-			leftTeamSelected = would.teamDefinition;
+			leftTeamSelected = teamNode.teamDefinition;
 			teamSelectBackgroundLeft.gameObject.SetActive(false);
 			// Order here: texts and logo, then sliders from the team colours, then the preview
 			// model.
