@@ -168,8 +168,8 @@ public class MenuGameModeSeason : Menu {
         int teamHighlight = -1;
         // Seasons flagged isEM use the grouped sort, which also fills teamHighlight; other seasons
         // get one flat table.
-        bool categoryGotGameMode = selectedSeason.isEM;
-        if (categoryGotGameMode) {
+        bool isEM = selectedSeason.isEM;
+        if (isEM) {
             sortedTeams = seasonManager.sortSeasonEM(selectedSeason, selectedTeam, ref teamHighlight);
         }
         else {
@@ -182,13 +182,13 @@ public class MenuGameModeSeason : Menu {
         // to compare against.
         bool hasRankArrows = (round > 2);
         int rank = 1;
-        int valueRowForHeader = 0;
-        int roundRobinRound = 1;
+        int teamIndex = 0;
+        int groupNo = 1;
         foreach (TeamDefinition team in sortedTeams) {
-            if (categoryGotGameMode) {
+            if (isEM) {
                 // The EM table is split into groups of four: every fourth team starts a new group
                 // with a header row, and the rank counter restarts at 1 inside each group.
-                if (valueRowForHeader++ % 4 == 0) {
+                if (teamIndex++ % 4 == 0) {
                     PanelRoundTableEntry rowHeader;
                     GameObject rowHeaderObject;
                     rowHeaderObject = GameObject.Instantiate(prefabRoundTableEntry.gameObject);
@@ -197,7 +197,7 @@ public class MenuGameModeSeason : Menu {
                     rowHeader.GetComponent<LayoutElement>().minHeight = 30;
                     rowHeader.GetComponent<LayoutElement>().preferredHeight = 30;
                     rowHeader.imageLogo.enabled = false;
-                    rowHeader.labelTeam.text = "团队" + roundRobinRound++;
+                    rowHeader.labelTeam.text = "团队" + groupNo++;
                     rowHeader.labelGames.text = string.Empty;
                     rowHeader.labelWin.text = string.Empty;
                     rowHeader.labelLoss.text = string.Empty;
