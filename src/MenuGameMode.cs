@@ -70,13 +70,13 @@ public class MenuGameMode : Menu
 	{
 		GameEngineSingleton<GameEngineAudio>.Instance.Click(false);
 
-		GameObject game = GameObject.Find("Canvsa").gameObject;
+		GameObject canvasObject = GameObject.Find("Canvsa").gameObject;
 
 		// A sortingOrder of 10 means the canvas is raised; Back lowers it instead of leaving the
 		// menu.
-		if (game.GetComponent<Canvas>().sortingOrder == 10)
+		if (canvasObject.GetComponent<Canvas>().sortingOrder == 10)
 		{
-			game.GetComponent<Canvas>().sortingOrder = 0;
+			canvasObject.GetComponent<Canvas>().sortingOrder = 0;
 		}
 		else
 		{
