@@ -118,9 +118,9 @@ public class Hud : MonoBehaviour
 
         // Spaces become line breaks and underscores become spaces, so "New_York Stars" shows as
         // "New York" over "Stars".
-        string text = GameEngineSingleton<PlayerProfile>.Instance.selectedTeam1.nameShort.Replace(' ', '\n').Replace(
+        string nameTeam1 = GameEngineSingleton<PlayerProfile>.Instance.selectedTeam1.nameShort.Replace(' ', '\n').Replace(
 		'_', ' ');
-        string text2 = GameEngineSingleton<PlayerProfile>.Instance.selectedTeam2.nameShort.Replace(' ', '\n').Replace('_', ' ');
+        string nameTeam2 = GameEngineSingleton<PlayerProfile>.Instance.selectedTeam2.nameShort.Replace(' ', '\n').Replace('_', ' ');
 
         var labelNames = GameObject.Find("Name (1)").GetComponent<Text>();
         var labelNames2 = GameObject.Find("Name (2)").GetComponent<Text>();
@@ -128,8 +128,8 @@ public class Hud : MonoBehaviour
 
 
 
-        labelNames.text = text;
-        labelNames2.text = text2;
+        labelNames.text = nameTeam1;
+        labelNames2.text = nameTeam2;
 
 
 
@@ -219,9 +219,9 @@ index].text = text;
 		}
 		// Splits game.time into minutes and seconds by dividing by 3600 and 60; for example 7260
 		// shows as "2:01".
-		int num = (int)game.time / 3600;
-		int num2 = (int)game.time % 3600 / 60;
-		timeText.text = string.Format("{0}:{1:00}", num, num2);
+		int minutes = (int)game.time / 3600;
+		int seconds = (int)game.time % 3600 / 60;
+		timeText.text = string.Format("{0}:{1:00}", minutes, seconds);
 		// Adding 0.5 before truncating rounds to the nearest whole second for non-negative values,
 		// so 4.6 shows as 5.
 		timeShotText.text = string.Format("{0}", (int)(game.timeShot + 0.5f));
@@ -360,13 +360,13 @@ seasonDefinition)))
 
 	public void ShowRewardBubble(RewardItem reward)
 	{
-		RewardBubble component = UnityEngine.Object.Instantiate(rewardBubblePrefab.gameObject,
+		RewardBubble bubble = UnityEngine.Object.Instantiate(rewardBubblePrefab.gameObject,
 		Vector3.zero, Quaternion.identity).GetComponent<RewardBubble>();
 		// Passing false keeps the prefab's local layout instead of its world position under the
 		// canvas.
-		component.transform.SetParent(canvas.transform,
+		bubble.transform.SetParent(canvas.transform,
 	   false);
-		component.Show(reward);
+		bubble.Show(reward);
 	}
 
 	public void ShowTutor(TutorInfo info)
