@@ -133,11 +133,8 @@ public class Hud : MonoBehaviour
 
 
 
-        Color color = Color.white;
-        color = GameEngineSingleton<PlayerProfile>.Instance.GetTeamColor(0);
-        teamColor1.color = color;
-        color = GameEngineSingleton<PlayerProfile>.Instance.GetTeamColor(1);
-        teamColor2.color = color;
+        teamColor1.color = GameEngineSingleton<PlayerProfile>.Instance.GetTeamColor(0);
+        teamColor2.color = GameEngineSingleton<PlayerProfile>.Instance.GetTeamColor(1);
         score = new Text[2];
         for (int i = 1; i <= 2; i++)
         {
@@ -148,8 +145,7 @@ public class Hud : MonoBehaviour
 
         game.joypad.UpdateControls();
         imageTutorController.gameObject.SetActive(value: false);
-        Transform[] array = partyPlayer;
-        foreach (Transform transform in array)
+        foreach (Transform transform in partyPlayer)
         {
             transform.gameObject.SetActive(value: false);
         }
