@@ -118,8 +118,7 @@ public class Hud : MonoBehaviour
 
         // Spaces become line breaks and underscores become spaces, so "New_York Stars" shows as
         // "New York" over "Stars".
-        string nameTeam1 = GameEngineSingleton<PlayerProfile>.Instance.selectedTeam1.nameShort.Replace(' ', '\n').Replace(
-		'_', ' ');
+        string nameTeam1 = GameEngineSingleton<PlayerProfile>.Instance.selectedTeam1.nameShort.Replace(' ', '\n').Replace('_', ' ');
         string nameTeam2 = GameEngineSingleton<PlayerProfile>.Instance.selectedTeam2.nameShort.Replace(' ', '\n').Replace('_', ' ');
 
         var labelNames = GameObject.Find("Name (1)").GetComponent<Text>();
@@ -152,17 +151,12 @@ public class Hud : MonoBehaviour
 
         warningText.gameObject.SetActive(value: false);
 
-        if (GameEngineSingleton<PlayerProfile>.Instance.selectedGameModeDefinition.
-		partyMode)
+        if (GameEngineSingleton<PlayerProfile>.Instance.selectedGameModeDefinition.partyMode)
         {
             // The party player's index must be valid for partyPlayer and both label arrays.
-            partyPlayer[GameEngineSingleton<PlayerProfile>.Instance.
-			partyPlayer.index].gameObject.SetActive(value: true);
-            labelPartyPlayerName[GameEngineSingleton<PlayerProfile>.Instance.
-			    partyPlayer.index].text = GameEngineSingleton<PlayerProfile>.Instance.partyPlayer.
-			    playerName;
-            labelPartyPlayerScore[GameEngineSingleton<PlayerProfile>.Instance.
-			partyPlayer.index].text = string.Empty;
+            partyPlayer[GameEngineSingleton<PlayerProfile>.Instance.partyPlayer.index].gameObject.SetActive(value: true);
+            labelPartyPlayerName[GameEngineSingleton<PlayerProfile>.Instance.partyPlayer.index].text = GameEngineSingleton<PlayerProfile>.Instance.partyPlayer.playerName;
+            labelPartyPlayerScore[GameEngineSingleton<PlayerProfile>.Instance.partyPlayer.index].text = string.Empty;
         }
     }
 
@@ -173,8 +167,7 @@ public class Hud : MonoBehaviour
 		{
 			return;
 		}
-		if (GameEngineSingleton<PlayerProfile>.Instance.selectedGameModeDefinition.
-recordingSupported && Game.recorder.RecordSize() > 60)
+		if (GameEngineSingleton<PlayerProfile>.Instance.selectedGameModeDefinition.recordingSupported && Game.recorder.RecordSize() > 60)
 		{
 			buttonRecord.gameObject.SetActive(value: true);
 		}
@@ -185,13 +178,10 @@ recordingSupported && Game.recorder.RecordSize() > 60)
 
 		// Ranking is shown only once game.goal is non-zero; a rank outside 1 to 4 leaves the label
 		// empty.
-		if (game.goal != 0 && GameEngineSingleton<PlayerProfile>.Instance.
-selectedGameModeDefinition.partyMode)
+		if (game.goal != 0 && GameEngineSingleton<PlayerProfile>.Instance.selectedGameModeDefinition.partyMode)
 		{
 			string text = string.Empty;
-			switch (GameEngineSingleton<PlayerProfile>.Instance.
-ComputeRankingRound(GameEngineSingleton<PlayerProfile>.Instance.
-partyPlayer))
+			switch (GameEngineSingleton<PlayerProfile>.Instance.ComputeRankingRound(GameEngineSingleton<PlayerProfile>.Instance.partyPlayer))
 			{
 				case 1:
 					text = "1st";
@@ -206,8 +196,7 @@ partyPlayer))
 					text = "4th";
 					break;
 			}
-			labelPartyPlayerScore[GameEngineSingleton<PlayerProfile>.Instance.partyPlayer.
-index].text = text;
+			labelPartyPlayerScore[GameEngineSingleton<PlayerProfile>.Instance.partyPlayer.index].text = text;
 		}
 		for (int i = 1; i <= 2; i++)
 		{
@@ -302,8 +291,7 @@ index].text = text;
 	public void ShowPauseMenu(bool setNoLocation)
 	{
 		// Never opens the pause menu over itself, the season-done menu or the record menu.
-		if (menuManager.CurrentMenu != menuPause && menuManager.CurrentMenu != menuSeasonDone &&
-menuManager.CurrentMenu != menuRecord)
+		if (menuManager.CurrentMenu != menuPause && menuManager.CurrentMenu != menuSeasonDone && menuManager.CurrentMenu != menuRecord)
 		{
 			menuPause.location = ((!setNoLocation) ? "MenuPause" : null);
 			menuManager.ShowMenu(menuPause, false, -1f);
@@ -336,16 +324,12 @@ menuManager.CurrentMenu != menuRecord)
 
 	public void ShowStatsAfterGame()
 	{
-		if (GameEngineSingleton<PlayerProfile>.Instance.selectedGameModeDefinition.gameMode == GameMode.Season && GameEngineSingleton<SeasonManager>.Instance.isSeasonFinished(GameEngineSingleton<PlayerProfile>.Instance.selectedGameModeDefinition.
-seasonDefinition))
+		if (GameEngineSingleton<PlayerProfile>.Instance.selectedGameModeDefinition.gameMode == GameMode.Season && GameEngineSingleton<SeasonManager>.Instance.isSeasonFinished(GameEngineSingleton<PlayerProfile>.Instance.selectedGameModeDefinition.seasonDefinition))
 		{
-			int seasonLastFinishingRank = GameEngineSingleton<SeasonManager>.Instance.getSeasonLastFinishingRank(GameEngineSingleton<PlayerProfile>.Instance.selectedGameModeDefinition.
-seasonDefinition);
+			int seasonLastFinishingRank = GameEngineSingleton<SeasonManager>.Instance.getSeasonLastFinishingRank(GameEngineSingleton<PlayerProfile>.Instance.selectedGameModeDefinition.seasonDefinition);
 			// Season-done menu only for a top-three finish; an isEM season also needs
 			// qualification for the knockout phase.
-			if (seasonLastFinishingRank >= 1 && seasonLastFinishingRank <= 3 && (!GameEngineSingleton<PlayerProfile>.Instance.selectedGameModeDefinition.
-seasonDefinition.isEM || GameEngineSingleton<SeasonManager>.Instance.qualifiedForKOphase(GameEngineSingleton<PlayerProfile>.Instance.selectedGameModeDefinition.
-seasonDefinition)))
+			if (seasonLastFinishingRank >= 1 && seasonLastFinishingRank <= 3 && (!GameEngineSingleton<PlayerProfile>.Instance.selectedGameModeDefinition.seasonDefinition.isEM || GameEngineSingleton<SeasonManager>.Instance.qualifiedForKOphase(GameEngineSingleton<PlayerProfile>.Instance.selectedGameModeDefinition.seasonDefinition)))
 			{
 				ShowSeasonDoneMenu();
 				return;
@@ -356,12 +340,10 @@ seasonDefinition)))
 
 	public void ShowRewardBubble(RewardItem reward)
 	{
-		RewardBubble bubble = UnityEngine.Object.Instantiate(rewardBubblePrefab.gameObject,
-		Vector3.zero, Quaternion.identity).GetComponent<RewardBubble>();
+		RewardBubble bubble = UnityEngine.Object.Instantiate(rewardBubblePrefab.gameObject, Vector3.zero, Quaternion.identity).GetComponent<RewardBubble>();
 		// Passing false keeps the prefab's local layout instead of its world position under the
 		// canvas.
-		bubble.transform.SetParent(canvas.transform,
-	   false);
+		bubble.transform.SetParent(canvas.transform, false);
 		bubble.Show(reward);
 	}
 
@@ -468,8 +450,7 @@ seasonDefinition)))
 		{
 			imageTutorController.sprite = controllerSpriteSHIELD;
 		}
-		else if (controllerName.Contains("Dualshock") || controllerName.Contains(
-"Playstation"))
+		else if (controllerName.Contains("Dualshock") || controllerName.Contains("Playstation"))
 		{
 			imageTutorController.sprite = controllerSpritePS;
 		}
@@ -508,8 +489,7 @@ seasonDefinition)))
 		}
 		// _title and _info are read only after the delay, so they hold the text of the most recent
 		// ShowTutorDialog call.
-		DialogTutor dialog = UnityEngine.Object.Instantiate(prefabTutorDialog.gameObject).
-GetComponent<DialogTutor>();
+		DialogTutor dialog = UnityEngine.Object.Instantiate(prefabTutorDialog.gameObject).GetComponent<DialogTutor>();
 		dialog.labelButtonLeft.text = "好的";
 		dialog.labelHeader.text = _title;
 		dialog.labelTitle.text = _info;
