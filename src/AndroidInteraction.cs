@@ -1,6 +1,11 @@
 using System.Collections;
-using
- UnityEngine;using System.IO;using SimpleJSON;using System;using LitJson;using System.Collections.Generic;using UnityEngine.UI;
+using UnityEngine;
+using System.IO;
+using SimpleJSON;
+using System;
+using LitJson;
+using System.Collections.Generic;
+using UnityEngine.UI;
 
 public class AndroidInteraction :MonoBehaviour {
 	public static AndroidJavaObject _plugin;
