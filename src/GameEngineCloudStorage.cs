@@ -118,8 +118,8 @@ public class GameEngineCloudStorage : GameEngineSingleton<GameEngineCloudStorage
                                     }
                                     if (restore)
                                     {
-                                        byte[] data2 = System.Convert.FromBase64String(content);
-                                        System.IO.File.WriteAllBytes(GameEngineStorage.GetAbsoluteStoragePath(fileName), data2);
+                                        byte[] fileData = System.Convert.FromBase64String(content);
+                                        System.IO.File.WriteAllBytes(GameEngineStorage.GetAbsoluteStoragePath(fileName), fileData);
                                         // This entry is added to downloadedCloudStorageData, which
                                         // is the object handed to the load callback.
                                         downloadedCloudStorageData.addInt("RestoredFiles", 1);
