@@ -6,7 +6,7 @@ using UnityEngine.StandIn;
 using UnityEngine.UI;
 using Xunit;
 
-// Issue 8: the Android bridge (AndroidInteraction as the Loading scene holds it) with the plugin stand-in and the
+// The Android bridge (AndroidInteraction as the Loading scene holds it) with the plugin stand-in and the
 // replacement server for the channel config and the recommended-games list. The mode menu's Back, the header's
 // cross-promotion button, the main menu's quit and the rewards row's video are in MenuTests.
 public class AndroidTests : IDisposable

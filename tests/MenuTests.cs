@@ -7,7 +7,7 @@ using UnityEngine.StandIn;
 using UnityEngine.UI;
 using Xunit;
 
-// Issue 4: the menu manager, the main menu, mode select, options, header and rewards menus and the small UI
+// The menu manager, the main menu, mode select, options, header and rewards menus and the small UI
 // behaviours, through the host's Loading scene.
 public class MenuTests
 {

@@ -5,7 +5,7 @@ using UnityEngine.StandIn;
 using UnityEngine.UI;
 using Xunit;
 
-// Issue 5: from the mode buttons through the team editor, match settings, side selection and party menu to the
+// From the mode buttons through the team editor, match settings, side selection and party menu to the
 // loading of the Game scene, through the host's Loading scene.
 public class SetupTests
 {
