@@ -252,12 +252,12 @@ namespace UnityEngine
 			return closest + normal * radius;
 		}
 
-		void Contact(GameObject floor, string message)
+		void Contact(GameObject other, string message)
 		{
-			if (floor == null) {
+			if (other == null) {
 				return;
 			}
-			StandIn.Engine.SendMessageTo(gameObject, message, new Collision(floor, floor.GetComponent<Collider>()));
+			StandIn.Engine.SendMessageTo(gameObject, message, new Collision(other, other.GetComponent<Collider>()));
 		}
 	}
 
