@@ -63,7 +63,7 @@ namespace UnityEngine.StandIn
 				if (value == null) f.SetValue(owner, Activator.CreateInstance(ft));
 				return null;
 			}
-			if (!typeof(Object).IsAssignableFrom(ft) || (object)value != null) return null;
+			if (!typeof(Object).IsAssignableFrom(ft) || value != null) return null;
 			if (ft == typeof(Object) || ft.IsAbstract) return null;
 			if (ft == typeof(GameObject))
 			{
