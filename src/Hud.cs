@@ -353,7 +353,7 @@ public class Hud : MonoBehaviour
 		{
 			// Indexed by the enum value, so the array must be longer than the highest value passed
 			// in. Flags live only as long as this Hud, so tutorials show again in a new scene.
-			shownInfo = new bool[8];
+			shownInfo = new bool[(int)TutorInfo.end];
 		}
 		if (!shownInfo[(int)info])
 		{
